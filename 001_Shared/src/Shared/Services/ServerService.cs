@@ -1,0 +1,148 @@
+using Jalmebex.PhonoWriter.Core.Services.Log;
+using Jalmebex.PhonoWriter.Shared.Predictions;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Jalmebex.PhonoWriter.Shared.Services;
+
+public class ServerService
+{
+    private bool _running;
+    private Log _log;
+    private TcpListener _server;
+    private Serializer _requestSerializer;
+    private Serializer _responseSerializer;
+    private PredictionsService _predictionsService;
+    private Dictionary<int, int> _requestsByClient;
+    public int MaxIncompleteRequests;
+    public int MinTimeBetweenRequests;
+
+
+
+    public ServerService(LogService logService, PredictionsService predictionService, IPAddress address, int port, int maxIncompleteRequests, int minTimeBetweenRequests)
+    {
+        _log = new Log(logService, GetType().Name);
+        _log.Info("Initializing...");
+        MaxIncompleteRequests = maxIncompleteRequests;
+        MinTimeBetweenRequests = minTimeBetweenRequests;
+
+        // Listener
+        _server = new TcpListener(address, port);
+
+        // Serializer
+        _requestSerializer = new Serializer(typeof(PredictionsRequest));
+        _responseSerializer = new Serializer(typeof(PredictionsResponse));
+
+        // Predictions service
+        _predictionsService = predictionService;
+
+        // Request management
+        _requestsByClient = new Dictionary<int, int>();
+    }
+
+    long mean;
+    long preds = 1;
+
+
+    private void HandleClient(object obj)
+    {
+        var thread = Thread.CurrentThread;
+        int id = thread.ManagedThreadId;
+        var sw = new System.Diagnostics.Stopwatch();
+
+        // Get socket
+        var client = (TcpClient)obj;
+        var _streamWriter = new StreamWriter(client.GetStream(), System.Text.Encoding.UTF8);
+        var reader = new StreamReader(client.GetStream(), System.Text.Encoding.UTF8);
+        string? data = null;
+
+        // Subscribe client
+        _requestsByClient[id] = 0;
+
+        // Communication
+        while (client.GetStream().CanRead)
+        {
+            int requestGlobalId = 0;
+
+            // Reads the message: each messages must be a line of JSON
+            data = reader.ReadLine(); // blocking
+
+            if (data == null)
+            {
+                break;
+            }
+
+            if (_requestsByClient[id] <= MaxIncompleteRequests)
+            {
+                _requestsByClient[id]++;
+                requestGlobalId = _requestsByClient[id];
+
+                _log.Info("Client #{0} sent : '{1}' ({2}/{3})", id, data, requestGlobalId, _requestsByClient[id]);
+
+                Task.Run(() =>
+                {
+                    if (MinTimeBetweenRequests >= 20)
+                    {
+                        Thread.Sleep(MinTimeBetweenRequests);
+
+                    }
+                    if (requestGlobalId != _requestsByClient[id])
+                    {
+                        // Request already outdated
+                        return;
+                    }
+                    var request = (PredictionsRequest)_requestSerializer.Deserialize(data);
+                    sw.Restart();
+                    var response = _predictionsService.Request(id, request);
+                    sw.Stop();
+                    mean = (mean * (preds - 1) + sw.ElapsedMilliseconds) / preds;
+                    preds++;
+                    Console.WriteLine($"Prediction time : {sw.ElapsedMilliseconds}ms (mean : {mean}ms)");
+                    _log.Info("{0} predictions found for client #{1} (asked for '{2}')", response.Predictions.Count, id, request.Text);
+                    var answerJson = _responseSerializer.Serialize(response);
+
+                    _streamWriter.WriteLine(answerJson);
+                    _streamWriter.Flush();
+
+                    _requestsByClient[id] = 0;
+                });
+            }
+        }
+    }
+
+
+    private void WaitForClients()
+    {
+        _log.Info("Waiting for clients...");
+
+        while (_running)
+        {
+            var client = _server.AcceptTcpClient(); // blocking !!!
+
+            var clientThread = new Thread(new ParameterizedThreadStart(HandleClient));
+            clientThread.Start(client); 
+
+            _log.Info("Client #{0} has just connected.", clientThread.ManagedThreadId);
+        }
+    }
+
+    public void Start()
+    {
+        _log.Info("Starting...");
+        _running = true;
+        _server.Start();
+        WaitForClients();
+    }
+
+    public void Stop()
+    {
+        _log.Info("Stopping...");
+        _running = false;
+        _server.Stop();
+    }
+}

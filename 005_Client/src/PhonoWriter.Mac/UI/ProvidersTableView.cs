@@ -1,0 +1,21 @@
+using System;
+using System.CodeDom.Compiler;
+using Foundation;
+using AppKit;
+using Jalmebex.PhonoWriter.Shared.Predictions.Providers;
+using Jalmebex.PhonoWriter.Shared.Predictions.Context;
+
+namespace Jalmebex.PhonoWriter.Mac
+{
+	[Register ("ProvidersTableView")]
+	public class ProvidersTableView : NSTableView
+	{
+		public ProvidersTableView (IntPtr handle) : base (handle)
+		{
+		}
+		void ReleaseDesignerOutlets ()
+		{
+		}
+
+	}
+}

@@ -1,0 +1,85 @@
+using System;
+using AppKit;
+using Foundation;
+using Jalmebex.PhonoWriter.Core.Database.Models;
+using Jalmebex.PhonoWriter.Mac.Lib;
+using System.Linq;
+using Jalmebex.PhonoWriter.Core.Database.Types;
+
+namespace Jalmebex.PhonoWriter.Mac
+{
+    public class WordsAlternativeTableDelegate : NSTableViewDelegate
+    {
+        private const string _alternative_column_identifier = "AlternativeColumn";
+
+        public WordsAlternativeTableDataSource datasource;
+
+        public event EventHandler SelectionChanging;
+
+        public event EventHandler WrongFormat;
+
+        /// <summary>
+        /// Triggered when alternative is change, mostly on enter trigger
+        /// </summary>
+        public event EventHandler<Alternative> AlternativeUpdated;
+
+        public WordsAlternativeTableDelegate() { }
+
+        public WordsAlternativeTableDelegate(WordsAlternativeTableDataSource dataSource)
+        {
+            datasource = dataSource;
+        }
+		public override void SelectionDidChange(NSNotification notification)
+		{
+			SelectionChanging?.Invoke(this, new EventArgs());
+		}
+
+		public override NSView GetViewForItem(NSTableView tableView, NSTableColumn tableColumn, nint row)
+		{
+			var view = (NSTextField)tableView.MakeView(tableColumn.Title, this);
+
+			if (view == null)
+			{
+				view = new NSTextField();
+				view.Identifier = tableColumn.Identifier;
+				view.BackgroundColor = NSColor.Clear;
+				view.Bordered = false;
+				view.Highlighted = true;
+				view.Editable = tableColumn.Editable;
+				view.EditingEnded += (sender, e) => {
+
+					var id = (int)view.Tag;
+					if(id < datasource.Alternative.Count) {
+                        switch (view.Identifier)
+                        {
+                                case _alternative_column_identifier:
+
+                                    datasource.Alternative[(int)view.Tag].Text = view.StringValue;
+
+                                    break;
+                            
+                        }
+                        
+                        AlternativeUpdated?.Invoke(this, datasource.Alternative[(int)view.Tag]);
+					}
+				};
+			}
+
+			view.Tag = row;
+
+			switch (tableColumn.Identifier)
+			{
+				
+				case _alternative_column_identifier:
+
+					view.StringValue = datasource.Alternative[(int)row].Text;
+
+					break;
+
+			}
+
+
+			return view;
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using AppKit;
+using Jalmebex.PhonoWriter.Mac;
+using PhonoWriter.Mac.UI;
+using Jalmebex.PhonoWriter.Shared.Services.SpyService;
+
+namespace Jalmebex.PhonoWriter.Mac
+{
+    static class MainClass
+	{
+		static void Main(string[] args)
+		{
+			NSApplication.Init();
+			NSApplication.Main(args);
+		}
+    }
+}

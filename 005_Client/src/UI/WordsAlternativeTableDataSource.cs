@@ -1,0 +1,19 @@
+using System;
+using AppKit;
+using Foundation;
+using Jalmebex.PhonoWriter.Core.Database.Models;
+using System.Collections.Generic;
+
+namespace Jalmebex.PhonoWriter.Mac
+{
+    public class WordsAlternativeTableDataSource : NSObject, INSTableViewDataSource
+    {
+		public List<Alternative> Alternative = new List<Alternative>();
+
+		[Export("numberOfRowsInTableView:")]
+		public nint GetRowCount(NSTableView tableView)
+		{
+			return Alternative.Count;
+		}
+	}
+}
