@@ -4,8 +4,6 @@ using CoreGraphics;
 using Foundation;
 using AppKit;
 using Jalmebex.PhonoWriter.Mac;
-using Jalmebex.PhonoWriter.Mac.NSPreferences;
-using Jalmebex.PhonoWriter.Shared.Extensions;
 
 namespace Jalmebex.PhonoWriter.Mac
 {

@@ -2,7 +2,6 @@ using System;
 using AppKit;
 using Foundation;
 using Jalmebex.PhonoWriter.Core.Database.Models;
-using Jalmebex.PhonoWriter.Mac.Lib;
 
 namespace Jalmebex.PhonoWriter.Mac
 {

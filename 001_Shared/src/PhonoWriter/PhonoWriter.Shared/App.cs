@@ -161,7 +161,7 @@ namespace Jalmebex.PhonoWriter.Shared
                 Strings.DatabaseMigration0,
                 Strings.DatabaseMigration1,
                 Strings.DatabaseMigration2,
-                Strings.DatabaseMigration4,
+                Strings.DatabaseMigration3,
                 Strings.DatabaseMigration4,
                 Strings.DatabaseMigration5,
                 Strings.DatabaseMigration6,
@@ -641,7 +641,7 @@ namespace Jalmebex.PhonoWriter.Shared
             PredictionsWindow.DefinitionsFont = Configuration.DefinitionsFont;
             PredictionsWindow.DefinitionsFontSize = Configuration.DefinitionsFontSize;
             PredictionsWindow.PredictionsFont = Configuration.PredictionsFont;
-            PredictionsWindow.DefinitionsFontSize = Configuration.DefinitionsFontSize;
+            PredictionsWindow.PredictionsFontSize = Configuration.PredictionsFontSize;
             PredictionsWindow.Shortcuts = Configuration.UseFunctionButtons;
         }
 

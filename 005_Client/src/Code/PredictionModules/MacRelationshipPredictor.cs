@@ -7,12 +7,7 @@ using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Linq;
 using System.Threading.Tasks;
-using Jalmebex.PhonoWriter.Shared.Predictions.Context;
-using Jalmebex.PhonoWriter.Shared.App;
-using Jalmebex.PhonoWriter.Shared.Extensions;
-using Jalmebex.PhonoWriter.Mac.Lib;
 using Jalmebex.PhonoWriter.Core.Database.Models;
-using Jalmebex.PhonoWriter.Shared.Factories;
 
 namespace Jalmebex.PhonoWriter.Mac
 {

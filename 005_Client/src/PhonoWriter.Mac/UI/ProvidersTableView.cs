@@ -3,7 +3,6 @@ using System.CodeDom.Compiler;
 using Foundation;
 using AppKit;
 using Jalmebex.PhonoWriter.Shared.Predictions.Providers;
-using Jalmebex.PhonoWriter.Shared.Predictions.Context;
 
 namespace Jalmebex.PhonoWriter.Mac
 {

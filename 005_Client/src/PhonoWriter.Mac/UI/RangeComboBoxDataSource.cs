@@ -2,7 +2,6 @@ using System;
 using AppKit;
 using Foundation;
 using System.Collections.Generic;
-using Jalmebex.PhonoWriter.Shared.Extensions;
 
 namespace Jalmebex.PhonoWriter.Mac
 {

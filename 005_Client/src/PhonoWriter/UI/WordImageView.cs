@@ -4,11 +4,7 @@ using System.IO;
 using Foundation;
 using AppKit;
 using CoreGraphics;
-using CoreAnimation;
-using Jalmebex.PhonoWriter.Core.Database.Types;
-using Jalmebex.PhonoWriter.Mac.Helpers;
 using Jalmebex.PhonoWriter.Core.Database.Models;
-using Jalmebex.PhonoWriter.Shared.App;
 
 namespace Jalmebex.PhonoWriter.Mac
 {

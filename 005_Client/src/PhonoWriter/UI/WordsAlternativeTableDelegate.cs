@@ -2,9 +2,7 @@ using System;
 using AppKit;
 using Foundation;
 using Jalmebex.PhonoWriter.Core.Database.Models;
-using Jalmebex.PhonoWriter.Mac.Lib;
 using System.Linq;
-using Jalmebex.PhonoWriter.Core.Database.Types;
 
 namespace Jalmebex.PhonoWriter.Mac
 {

@@ -7,6 +7,7 @@ using AppKit;
 using Jalmebex.PhonoWriter.Core;
 using Jalmebex.PhonoWriter.Core.Database.Models;
 using Jalmebex.PhonoWriter.Core.Enumerations;
+using Jalmebex.PhonoWriter.Core.Models;
 using Jalmebex.PhonoWriter.Core.Utils;
 using Jalmebex.PhonoWriter.Shared;
 using Jalmebex.PhonoWriter.Shared.Predictions.Algorithms.Fuzzy;

@@ -1,6 +1,5 @@
 using AppKit;
 using Jalmebex.PhonoWriter.Mac;
-using PhonoWriter.Mac.UI;
 using Jalmebex.PhonoWriter.Shared.Services.SpyService;
 
 namespace Jalmebex.PhonoWriter.Mac

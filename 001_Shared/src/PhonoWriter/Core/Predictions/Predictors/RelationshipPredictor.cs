@@ -1,4 +1,3 @@
-using Jalmebex.PhonoWriter.Core.Core;
 using Jalmebex.PhonoWriter.Core.Database.Models;
 using System.Linq;
 using System.Threading.Tasks;
