@@ -1,4 +1,4 @@
-// Stand-in for CoreGraphics' event taps (CGEvent.CreateTap) and the CGEvent enumerations the spy and AXAPI use
+// Stands in for CoreGraphics' event taps (CGEvent.CreateTap) and the CGEvent enumerations the spy and AXAPI use.
 using System;
 using CoreFoundation;
 

@@ -1,4 +1,4 @@
-// Stand-in for CoreFoundation's CFString, CFRange, CFMachPort and CFRunLoop, with the CF object layout shared with native/ApplicationServices.c
+// Stands in for CoreFoundation's CFString, CFRange, CFMachPort and CFRunLoop, with the CF object layout shared with native/ApplicationServices.c.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -13,7 +13,7 @@ namespace CoreFoundation
 	/// </summary>
 	internal static class CFObject
 	{
-		public const int String = 1, Number = 2, Array = 3;
+		public const int StringKind = 1, NumberKind = 2, ArrayKind = 3;
 
 		public static int Kind(IntPtr handle) => Marshal.ReadInt32(handle);
 		public static long Count(IntPtr handle) => Marshal.ReadInt64(handle, 8);
@@ -30,8 +30,8 @@ namespace CoreFoundation
 
 			return Kind(handle) switch
 			{
-				String => new NSString(Marshal.PtrToStringUni(Data(handle), (int)Count(handle))),
-				Number => NSNumber.FromDouble(Number(handle)),
+				StringKind => new NSString(Marshal.PtrToStringUni(Data(handle), (int)Count(handle))),
+				NumberKind => new NSNumber(Number(handle)),
 				_ => new NSObject(handle),
 			};
 		}
@@ -56,7 +56,7 @@ namespace CoreFoundation
 		private static IntPtr Create(string value)
 		{
 			var handle = Marshal.AllocHGlobal(32 + value.Length * 2);
-			Marshal.WriteInt32(handle, CFObject.String);
+			Marshal.WriteInt32(handle, CFObject.StringKind);
 			Marshal.WriteInt32(handle, 4, -1);
 			Marshal.WriteInt64(handle, 8, value.Length);
 			Marshal.WriteIntPtr(handle, 24, handle + 32);

@@ -10,7 +10,7 @@ using Foundation;
 
 namespace Jalmebex.PhonoWriter.SpeechEngines.Mac
 {
-    [Export(typeof(SpeechEngine))]
+    [System.ComponentModel.Composition.Export(typeof(SpeechEngine))]
     public class MacSpeechEngine : SpeechEngine
     {
         private RecognizersManager _recognizersManager;

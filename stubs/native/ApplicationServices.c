@@ -195,6 +195,9 @@ int64_t CGEventGetIntegerValueField(Event *e, int field) { return e && e->head.k
 uint64_t CGEventGetFlags(Event *e) { return e && e->head.kind == EVENT ? e->flags : 0; }
 void CGEventSetFlags(Event *e, uint64_t flags) { if (e && e->head.kind == EVENT) e->flags = flags; }
 
+// Characters that type text: not control characters nor the function keys' private-use ones.
+static int typed(uint16_t c) { return c >= ' ' && c != 0x7F && (c < 0xF700 || c > 0xF8FF); }
+
 // A posted key down is typed into the text area: Delete (51) removes the selection or the character before the caret, Return a line break.
 void CGEventPost(int tap, Event *e)
 {
@@ -206,7 +209,7 @@ void CGEventPost(int tap, Event *e)
 		replaceSelection(NULL, 0);
 	}
 	else if (e->head.count == 36 || e->head.count == 76) replaceSelection(&lineBreak, 1);
-	else if (e->chars && e->chars->count && ((uint16_t *)e->chars->data)[0] >= ' ') replaceSelection(e->chars->data, e->chars->count);
+	else if (e->chars && e->chars->count && typed(((uint16_t *)e->chars->data)[0])) replaceSelection(e->chars->data, e->chars->count);
 }
 
 void CGEventPostToPSN(void *psn, Event *e) { CGEventPost(0, e); }

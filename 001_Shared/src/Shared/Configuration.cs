@@ -7,6 +7,7 @@ namespace Jalmebex.PhonoWriter.Shared
     /// <summary>
     /// The user's settings, kept in an XML file.
     /// </summary>
+    [XmlType("SharedConfiguration")]
     public class Configuration : IConfiguration
     {
         private string _path;

@@ -25,7 +25,7 @@ namespace Jalmebex.PhonoWriter.Shared
         /// </summary>
         public int SERVER_MIN_TIME_BETWEEN_REQUESTS = 50;
 
-        public virtual string LOCAL_APP_PATH => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PhonoWriter");
+        public virtual string LOCAL_APP_PATH => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "PhonoWriter");
 
         public virtual string COMMON_APP_PATH => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "PhonoWriter");
 

@@ -322,12 +322,12 @@ namespace Jalmebex.PhonoWriter.Shared
         {
             _log.Info("Closing application...");
 
-            MainWindow.Hide();
-            PredictionsWindow.Hide();
-            ConfigurationWindow.Hide();
-            AboutWindow.Hide();
-            WordsManagementWindow.Hide();
-            TextLearningWindow.Hide();
+            MainWindow?.Hide();
+            PredictionsWindow?.Hide();
+            ConfigurationWindow?.Hide();
+            AboutWindow?.Hide();
+            WordsManagementWindow?.Hide();
+            TextLearningWindow?.Hide();
 
             Dispose();
 

@@ -24,6 +24,7 @@ public class SpyService : Shared.Services.SpyService.SpyService
     private CFMachPort _tap;
     private NSObject _activationObserver;
     private NSRunningApplication _lastApplication;
+    private string _lastTextBeforeCaret;
 
     public SpyService()
     {
@@ -125,6 +126,7 @@ public class SpyService : Shared.Services.SpyService.SpyService
             _lastApplication = application;
 
         _process.ClearTypingBuffer();
+        _lastTextBeforeCaret = null;
         OnCurrentApplicationChanged();
     }
 
@@ -179,6 +181,11 @@ public class SpyService : Shared.Services.SpyService.SpyService
     /// </summary>
     private void TextChanged(string textBeforeCaret)
     {
+        // Keys that changed neither the text nor the caret (Escape, unused function keys…) tell nothing new
+        if (textBeforeCaret == _lastTextBeforeCaret)
+            return;
+
+        _lastTextBeforeCaret = textBeforeCaret;
         CurrentFetchType = IsUsingBufferFallBack() ? FetchTypeEnum.TypingBuffer : FetchTypeEnum.Accessibility;
         CursorOffset = textBeforeCaret.Length;
         CurrentText = Default.CurrentWord(textBeforeCaret);

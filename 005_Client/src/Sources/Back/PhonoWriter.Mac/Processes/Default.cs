@@ -1,6 +1,7 @@
 using Jalmebex.PhonoWriter.Shared.Classes;
 using Jalmebex.PhonoWriter.Shared.Services.SpyService.Processes;
 using System;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text;
 using CoreGraphics;
@@ -80,7 +81,7 @@ namespace Jalmebex.PhonoWriter.Mac
             {
                 _typingBuffer.Append('\n');
             }
-            else if (characters.Length > 0 && !char.IsControl(characters[0]))
+            else if (characters.Length > 0 && !char.IsControl(characters[0]) && char.GetUnicodeCategory(characters[0]) != UnicodeCategory.PrivateUse)
             {
                 _typingBuffer.Append(characters);
             }

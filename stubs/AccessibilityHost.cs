@@ -1,0 +1,125 @@
+// Stands in for macOS's accessibility side on the host: keys through the event taps, the pretend editor's text area (native/ApplicationServices.c), AXAPI's frameworks mapped to it.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using CoreFoundation;
+using CoreGraphics;
+
+namespace AppKit
+{
+	public static partial class Host
+	{
+		private const string Library = "ApplicationServices";
+
+		/// <summary>
+		/// Modifier keys (left and right) and their flag: they change the flags rather than type
+		/// </summary>
+		private static readonly Dictionary<ushort, CGEventFlags> _modifiers = new Dictionary<ushort, CGEventFlags>
+		{
+			[56] = CGEventFlags.Shift, [60] = CGEventFlags.Shift, [59] = CGEventFlags.Control, [62] = CGEventFlags.Control,
+			[58] = CGEventFlags.Alternate, [61] = CGEventFlags.Alternate, [55] = CGEventFlags.Command, [54] = CGEventFlags.Command,
+		};
+
+		private static readonly HashSet<Assembly> _mapped = new HashSet<Assembly>();
+
+		[DllImport(Library)]
+		private static extern IntPtr CGEventCreateKeyboardEvent(IntPtr source, ushort key, bool keyDown);
+
+		[DllImport(Library)]
+		private static extern void CGEventKeyboardSetUnicodeString(IntPtr eventRef, int length, string characters);
+
+		[DllImport(Library)]
+		private static extern void CGEventSetFlags(IntPtr eventRef, CGEventFlags flags);
+
+		[DllImport(Library)]
+		private static extern void CGEventPost(CGEventTapLocation tap, IntPtr eventRef);
+
+		[DllImport(Library)]
+		private static extern void CFRelease(IntPtr cf);
+
+		[DllImport(Library)]
+		private static extern IntPtr AXStandInText(out long length);
+
+		[DllImport(Library)]
+		private static extern void AXStandInSetReadable(bool readable);
+
+		/// <summary>
+		/// Whether the pretend editor's text area gives its text (value, selection) to the accessibility API
+		/// </summary>
+		public static bool OtherApplicationReadable { set => AXStandInSetReadable(value); }
+
+		[ModuleInitializer]
+		internal static void InstallAccessibility()
+		{
+			KeyThroughTaps = ThroughTaps;
+			KeyToOtherApplication = (key, characters) =>
+			{
+				var eventRef = KeyEvent(key, characters, true, 0);
+				CGEventPost(CGEventTapLocation.HID, eventRef);
+				CFRelease(eventRef);
+			};
+			OtherApplicationText = () => Marshal.PtrToStringUni(AXStandInText(out var length), (int)length);
+			Installing = MapFrameworks;
+		}
+
+		/// <summary>
+		/// Gives the key to every enabled tap; true when one swallowed it
+		/// </summary>
+		private static bool ThroughTaps(ushort key, string characters, bool keyDown, ulong flags)
+		{
+			var modifier = _modifiers.TryGetValue(key, out var flag);
+			var type = modifier ? CGEventType.FlagsChanged : keyDown ? CGEventType.KeyDown : CGEventType.KeyUp;
+			var eventRef = KeyEvent(key, characters, keyDown, modifier && keyDown ? (CGEventFlags)flags | flag : modifier ? (CGEventFlags)flags & ~flag : (CGEventFlags)flags);
+			CFMachPort[] taps;
+
+			lock (CFMachPort.Taps)
+				taps = CFMachPort.Taps.ToArray();
+
+			try
+			{
+				foreach (var tap in taps)
+					if (tap.Enabled && tap.Scheduled && tap.Mask.HasFlag((CGEventMask)(1UL << (int)type)) && tap.Callback(IntPtr.Zero, type, eventRef, tap.UserInfo) == IntPtr.Zero)
+						return true;
+
+				return false;
+			}
+			finally
+			{
+				CFRelease(eventRef);
+			}
+		}
+
+		private static IntPtr KeyEvent(ushort key, string characters, bool keyDown, CGEventFlags flags)
+		{
+			var eventRef = CGEventCreateKeyboardEvent(IntPtr.Zero, key, keyDown);
+			CGEventKeyboardSetUnicodeString(eventRef, characters?.Length ?? 0, characters ?? string.Empty);
+			CGEventSetFlags(eventRef, flags);
+			return eventRef;
+		}
+
+		/// <summary>
+		/// AXAPI imports Apple's frameworks by their macOS paths: the assemblies built on this stand-in find its library there instead
+		/// </summary>
+		private static void MapFrameworks()
+		{
+			AppDomain.CurrentDomain.AssemblyLoad += (sender, e) => MapFrameworks(e.LoadedAssembly);
+
+			foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+				MapFrameworks(assembly);
+		}
+
+		private static void MapFrameworks(Assembly assembly)
+		{
+			var stubs = typeof(Host).Assembly;
+
+			lock (_mapped)
+				if (!Array.Exists(assembly.GetReferencedAssemblies(), a => a.Name == stubs.GetName().Name) || !_mapped.Add(assembly))
+					return;
+
+			NativeLibrary.SetDllImportResolver(assembly, (name, importer, path) =>
+				name.StartsWith("/System/Library/Frameworks/", StringComparison.Ordinal) ? NativeLibrary.Load(Library, stubs, null) : IntPtr.Zero);
+		}
+	}
+}

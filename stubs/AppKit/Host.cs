@@ -1,0 +1,370 @@
+// Stands in for the Mac's keyboard and screen: standard input lines are typed into the frontmost application,
+// standard output shows what the windows show; tests drive the same host in-process.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Runtime.ExceptionServices;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Foundation;
+
+namespace AppKit
+{
+	public static partial class Host
+	{
+		public const string PhonoWriter = "PhonoWriter";
+		private const string Ansi = "asdfhgzxcv\0bqweryt123465=97-80]ou[ip\0lj'k;\\,/nm.\t `";
+		private const string ShiftedAnsi = "ASDFHGZXCV\0BQWERYT!@#$^%+(&_*)}OU{IP\0LJ\"K:|<?NM>\t ~";
+		private static readonly Dictionary<string, (ushort Code, string Characters)> _keys = new Dictionary<string, (ushort, string)>(StringComparer.OrdinalIgnoreCase)
+		{
+			["Return"] = (36, "\r"), ["Enter"] = (76, "\u0003"), ["Tab"] = (48, "\t"), ["Space"] = (49, " "), ["Backspace"] = (51, "\u007f"), ["Delete"] = (51, "\u007f"),
+			["Escape"] = (53, "\u001b"), ["Left"] = (123, "\uf702"), ["Right"] = (124, "\uf703"), ["Down"] = (125, "\uf701"), ["Up"] = (126, "\uf700"),
+			["F1"] = (122, "\uf704"), ["F2"] = (120, "\uf705"), ["F3"] = (99, "\uf706"), ["F4"] = (118, "\uf707"), ["F5"] = (96, "\uf708"), ["F6"] = (97, "\uf709"),
+			["F7"] = (98, "\uf70a"), ["F8"] = (100, "\uf70b"), ["F9"] = (101, "\uf70c"), ["F10"] = (109, "\uf70d"), ["F11"] = (103, "\uf70e"), ["F12"] = (111, "\uf70f"),
+		};
+		private static readonly Dictionary<string, (ushort Code, ulong Flag)> _modifierKeys = new Dictionary<string, (ushort, ulong)>(StringComparer.OrdinalIgnoreCase)
+		{
+			["Shift"] = (56, 0x20000), ["Control"] = (59, 0x40000), ["Ctrl"] = (59, 0x40000), ["Option"] = (58, 0x80000), ["Alt"] = (58, 0x80000),
+			["Command"] = (55, 0x100000), ["Cmd"] = (55, 0x100000),
+		};
+		private static readonly List<(string Name, NSObject Object)> _names = new List<(string, NSObject)>();
+		private static readonly Dictionary<NSTableView, string> _shownTables = new Dictionary<NSTableView, string>();
+		private static readonly HashSet<NSTableView> _reloadedTables = new HashSet<NSTableView>();
+		private static readonly object _startLock = new object();
+		private static bool _inProcess;
+
+		/// <summary>(macOS virtual keycode, characters, key down, CGEventFlags bits) → true when an event tap swallowed the key</summary>
+		public static Func<ushort, string, bool, ulong, bool> KeyThroughTaps;
+		/// <summary>A key down typed into the other application</summary>
+		public static Action<ushort, string> KeyToOtherApplication;
+		public static Func<string> OtherApplicationText;
+		public static string OtherApplicationName = "TextEdit";
+		public static string Frontmost = OtherApplicationName;
+		public static event Action<string> FrontmostChanged;
+		/// <summary>Called once by NSApplication.Init</summary>
+		public static Action Installing;
+
+		/// <summary>What the host's screen showed, line by line</summary>
+		public static readonly ConcurrentQueue<string> Screen = new ConcurrentQueue<string>();
+		internal static readonly ConcurrentQueue<nint> AlertAnswers = new ConcurrentQueue<nint>();
+		internal static readonly ConcurrentQueue<string> OpenPanelFiles = new ConcurrentQueue<string>();
+		internal static readonly ManualResetEventSlim Launched = new ManualResetEventSlim();
+
+		#region Screen
+
+		public static void Out(string line)
+		{
+			lock (Screen)
+			{
+				Screen.Enqueue(line);
+				Console.WriteLine(line);
+			}
+		}
+
+		internal static void Name(string name, NSObject obj)
+		{
+			if (name != null && obj != null)
+				lock (_names)
+					_names.Add((name, obj));
+		}
+
+		/// <summary>
+		/// Shows a reloaded table of a visible window, when its rows changed, once the main loop is done with the work at hand
+		/// </summary>
+		internal static void Reloaded(NSTableView table)
+		{
+			lock (_shownTables)
+				if (!_reloadedTables.Add(table))
+					return;
+			MainLoop.Post(() =>
+			{
+				string name;
+				lock (_names)
+					name = _names.FirstOrDefault(n => n.Object == table).Name ?? table.GetType().Name;
+				var text = table.RowCount == 0 ? $"{name}: (empty)" : $"{name}:" + string.Concat(table.Rows().Select(r => "\n  " + r));
+				lock (_shownTables)
+				{
+					_reloadedTables.Remove(table);
+					if (table.Window?.IsVisible != true || text == (_shownTables.TryGetValue(table, out var shown) ? shown : $"{name}: (empty)"))
+						return;
+					_shownTables[table] = text;
+				}
+				Out(text);
+			});
+		}
+
+		#endregion
+
+		#region Keyboard
+
+		internal static void Activate(string name)
+		{
+			if (Frontmost == name)
+				return;
+			Frontmost = name;
+			FrontmostChanged?.Invoke(name);
+		}
+
+		/// <summary>
+		/// Reads standard input line by line once the application has launched; its end quits the application
+		/// </summary>
+		internal static void StartKeyboard()
+		{
+			if (_inProcess)
+				return;
+			new Thread(() =>
+			{
+				Launched.Wait();
+				Settle(0);
+				for (string line; (line = Console.ReadLine()) != null;)
+				{
+					Out("> " + line);
+					try { Type(line); }
+					catch (ArgumentException e) { Console.Error.WriteLine(e.Message); }
+				}
+				MainLoop.Post(() => NSApplication.SharedApplication.Terminate(null));
+			}) { IsBackground = true, Name = "Keyboard" }.Start();
+		}
+
+		/// <summary>
+		/// Types one line into the frontmost application and waits for what it started to settle:
+		/// characters, {Key} and {Modifier+Key} tokens, {activate:NAME}, {menu:selector:}, {close}
+		/// </summary>
+		public static void Type(string line)
+		{
+			var busy = Busy();
+			foreach (var step in Steps(line))
+				MainLoop.Post(step);
+			Settle(busy);
+			if (Frontmost != PhonoWriter && OtherApplicationText != null)
+				Out($"{OtherApplicationName}: {OtherApplicationText()}");
+			else if (Frontmost == PhonoWriter && NSWindow.Key?.FirstResponder is NSTextView editor)
+				Out($"{NSWindow.Key.Name}: {editor.Value}");
+		}
+
+		private static IEnumerable<Action> Steps(string line)
+		{
+			foreach (Match match in Regex.Matches(line, @"\{([^{}]+)\}|."))
+			{
+				var token = match.Groups[1].Success ? match.Groups[1].Value : match.Value;
+				if (token == "close")
+					yield return () => NSWindow.Key?.Close();
+				else if (token.StartsWith("activate:"))
+					yield return () => Activate(token.Substring(9));
+				else if (token.StartsWith("menu:"))
+					yield return () => Selectors.Send(NSApplication.SharedApplication.Delegate, token.Substring(5), null);
+				else
+				{
+					var parts = token.Length > 1 ? token.Split('+') : new[] { token };
+					var key = parts[^1];
+					var modifiers = parts.Take(parts.Length - 1).Select(m => _modifierKeys.TryGetValue(m, out var modifier) ? modifier : throw new ArgumentException("Unknown modifier {" + token + "}")).ToList();
+					var shift = modifiers.Any(m => m.Code == 56);
+					(ushort Code, string Characters, ulong Flag) press;
+					if (_keys.TryGetValue(key, out var special))
+						press = (special.Code, special.Characters, 0);
+					else if (key.Length == 1 && Ansi.IndexOf(key[0]) is var i and >= 0 && key[0] != '\0')
+						press = ((ushort)i, shift ? ShiftedAnsi[i].ToString() : key, 0);
+					else if (key.Length == 1 && ShiftedAnsi.IndexOf(key[0]) is var j and >= 0 && key[0] != '\0')
+						press = ((ushort)j, key, 0x20000);
+					else if (key.Length == 1)
+						press = (10, key, 0);
+					else
+						throw new ArgumentException("Unknown key {" + token + "}");
+					foreach (var step in Press(modifiers, press.Code, press.Characters, press.Flag))
+						yield return step;
+				}
+			}
+		}
+
+		private static IEnumerable<Action> Press(List<(ushort Code, ulong Flag)> modifiers, ushort code, string characters, ulong flag)
+		{
+			ulong held = 0;
+			foreach (var modifier in modifiers)
+			{
+				var flags = held |= modifier.Flag;
+				yield return () => Deliver(modifier.Code, "", true, flags);
+			}
+			var all = held | flag;
+			yield return () => Deliver(code, characters, true, all);
+			yield return () => Deliver(code, characters, false, all);
+			foreach (var modifier in Enumerable.Reverse(modifiers))
+			{
+				var flags = held &= ~modifier.Flag;
+				yield return () => Deliver(modifier.Code, "", false, flags);
+			}
+		}
+
+		/// <summary>
+		/// A key goes through the event taps, then to the frontmost application: PhonoWriter's key window's first responder,
+		/// or the other application (modifier keys alone type nothing in either)
+		/// </summary>
+		private static void Deliver(ushort code, string characters, bool down, ulong flags)
+		{
+			if (KeyThroughTaps?.Invoke(code, characters, down, flags) == true || characters.Length == 0)
+				return;
+			if (Frontmost != PhonoWriter)
+			{
+				if (down)
+					KeyToOtherApplication?.Invoke(code, characters);
+				return;
+			}
+			var window = NSWindow.Key;
+			var responder = window?.FirstResponder ?? window;
+			var keyEvent = new NSEvent(code, characters, flags);
+			if (down)
+				responder?.KeyDown(keyEvent);
+			else
+				responder?.KeyUp(keyEvent);
+		}
+
+		#endregion
+
+		#region In-process runs
+
+		/// <summary>
+		/// Starts the application on its own main thread, without standard input, and returns when it has launched and settled
+		/// </summary>
+		public static void Start()
+		{
+			lock (_startLock)
+			{
+				if (_inProcess)
+					return;
+				_inProcess = true;
+				Exception failure = null;
+				new Thread(() =>
+				{
+					try { NSApplication.Main(Array.Empty<string>()); }
+					catch (Exception e) { failure = e; Launched.Set(); }
+				}) { IsBackground = true, Name = "Main" }.Start();
+				Launched.Wait();
+				if (failure != null)
+					ExceptionDispatchInfo.Capture(failure).Throw();
+				Settle(0);
+			}
+		}
+
+		/// <summary>
+		/// Runs the action on the main loop and waits for what it started to settle
+		/// </summary>
+		public static void Run(Action action)
+		{
+			var busy = Busy();
+			Exception failure = null;
+			MainLoop.Post(() =>
+			{
+				try { action(); }
+				catch (Exception e) { failure = e; }
+			});
+			Settle(busy);
+			if (failure != null)
+				ExceptionDispatchInfo.Capture(failure).Throw();
+		}
+
+		/// <summary>
+		/// The object loaded last under that outlet, identifier, title or action name
+		/// </summary>
+		public static T Find<T>(string name) where T : NSObject
+		{
+			lock (_names)
+				return _names.LastOrDefault(n => n.Name == name && n.Object is T).Object as T;
+		}
+
+		public static void Click(string name) => Run(() =>
+		{
+			switch (Find<NSObject>(name))
+			{
+				case NSControl control: control.PerformClick(null); break;
+				case NSToolbarItem item: item.Click(); break;
+				case NSMenuItem item: NSApplication.SendAction(item._action, item._target, item); break;
+				default: throw new ArgumentException("Nothing to click named " + name);
+			}
+		});
+
+		public static void DoubleClick(string table, int row) => Run(() => Find<NSTableView>(table).DoubleClickRow(row));
+
+		/// <summary>
+		/// Chooses a combo box item (which sends its action) or selects a table row
+		/// </summary>
+		public static void Select(string name, int index) => Run(() =>
+		{
+			switch (Find<NSObject>(name))
+			{
+				case NSComboBox box: box.SelectItem(index); box.SendAction(); break;
+				case NSTableView table: table.SelectRow(index, false); break;
+				default: throw new ArgumentException("Nothing to select named " + name);
+			}
+		});
+
+		/// <summary>
+		/// Types a text into a field (Changed) or over the whole of a text view, or sets a slider's value (its action)
+		/// </summary>
+		public static void Enter(string name, string text) => Run(() =>
+		{
+			var target = Find<NSObject>(name);
+			if (target is NSView view)
+				view.Window?.MakeFirstResponder(view);
+			switch (target)
+			{
+				case NSTextView textView:
+					textView.SelectedRange = new NSRange(0, textView.TextStorage.Length);
+					textView.InsertText(new NSString(text));
+					break;
+				case NSTextField field: field.StringValue = text; field.TextChanged(); break;
+				case NSControl control: control.StringValue = text; control.SendAction(); break;
+				default: throw new ArgumentException("Nothing to type into named " + name);
+			}
+		});
+
+		/// <summary>
+		/// Ends the editing of a table cell with a new value
+		/// </summary>
+		public static void EndEditing(string table, int row, string column, string value) => Run(() =>
+		{
+			var cell = (NSTextField)Find<NSTableView>(table).Cell(row, column);
+			cell.StringValue = value;
+			cell.EndEditing();
+		});
+
+		/// <summary>
+		/// The next alert is answered with that button (0 = first)
+		/// </summary>
+		public static void AnswerAlert(int button) => AlertAnswers.Enqueue(1000 + button);
+
+		public static void ChooseFile(string path) => OpenPanelFiles.Enqueue(path);
+
+		/// <summary>
+		/// Chooses a font in the font panel: changeFont: goes along the responder chain
+		/// </summary>
+		public static void ChooseFont(string name, double size) => Run(() =>
+		{
+			NSFontManager.SharedFontManager.SelectedFont = NSFont.FromFontName(name, size);
+			NSApplication.SendAction("changeFont:", null, NSFontManager.SharedFontManager);
+		});
+
+		private static int Busy()
+		{
+			ThreadPool.GetMaxThreads(out var max, out _);
+			ThreadPool.GetAvailableThreads(out var available, out _);
+			return max - available;
+		}
+
+		/// <summary>
+		/// Waits until the main loop and the thread pool have been idle for a while (longer when a worker stays busy)
+		/// </summary>
+		private static void Settle(int busy)
+		{
+			var watch = Stopwatch.StartNew();
+			for (var quiet = 0; watch.ElapsedMilliseconds < 20000; Thread.Sleep(10))
+			{
+				quiet = MainLoop.Idle && ThreadPool.PendingWorkItemCount == 0 ? quiet + 10 : 0;
+				if (quiet >= 300 && Busy() <= busy || quiet >= 2000)
+					return;
+			}
+		}
+
+		#endregion
+	}
+}
