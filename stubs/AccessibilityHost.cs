@@ -60,7 +60,11 @@ namespace AppKit
 				CGEventPost(CGEventTapLocation.HID, eventRef);
 				CFRelease(eventRef);
 			};
-			OtherApplicationText = () => Marshal.PtrToStringUni(AXStandInText(out var length), (int)length);
+			OtherApplicationText = () =>
+			{
+				var text = AXStandInText(out var length);
+				return length == 0 ? string.Empty : Marshal.PtrToStringUni(text, (int)length);
+			};
 			Installing = MapFrameworks;
 		}
 

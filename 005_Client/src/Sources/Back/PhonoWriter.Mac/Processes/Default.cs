@@ -180,6 +180,10 @@ namespace Jalmebex.PhonoWriter.Mac
             var valuePtr = element == IntPtr.Zero ? IntPtr.Zero : AXAPI.GetAttributePtr(element, AXAPI.AXAttributes.AXValue);
 
             text = valuePtr == IntPtr.Zero ? null : NSValue.ValueFromPointer(valuePtr).NonretainedObjectValue?.Description;
+
+            if (valuePtr != IntPtr.Zero)
+                AXAPI.CFRelease(valuePtr);
+
             caret = text == null ? 0 : (int)Math.Clamp(AXAPI.GetRangeAttribute(element, AXAPI.AXAttributes.AXSelectedTextRange).Location, 0, text.Length);
 
             return text != null;
