@@ -27,8 +27,9 @@ namespace Jalmebex.PhonoWriter.Tests
         {
             Environment.SetEnvironmentVariable("HOME", NewHome());
             Environment.SetEnvironmentVariable("PHONOWRITER_BUNDLE", Bundle);
+            Environment.SetEnvironmentVariable("PHONOWRITER_SERVER_PORT", ConfigurationTests.FreePort().ToString());
             // The app quits when another process bears its name: the test host gets a name of its own
-            File.WriteAllText("/proc/self/comm", "pwtests");
+            File.WriteAllText("/proc/self/comm", "pwt" + Environment.ProcessId);
             NSApplication.Init();
             Host.Start();
             App = ((AppDelegate)NSApplication.SharedApplication.Delegate).App;
@@ -186,14 +187,14 @@ namespace Jalmebex.PhonoWriter.Tests
             Assert.Contains("Window closed: AboutWindow", Screen(() => Host.Type("{close}")));
         }
 
-        private static Process Launch(string home) => Process.Start(new ProcessStartInfo(Path.Combine(AppFixture.Bundle, "Contents/MonoBundle/PhonoWriter"))
+        internal static Process Launch(string home, string bundle = null) => Process.Start(new ProcessStartInfo(Path.Combine(AppFixture.Bundle, "Contents/MonoBundle/PhonoWriter"))
         {
             RedirectStandardInput = true,
             RedirectStandardOutput = true,
-            Environment = { ["HOME"] = home, ["PHONOWRITER_BUNDLE"] = null },
+            Environment = { ["HOME"] = home, ["PHONOWRITER_BUNDLE"] = bundle },
         });
 
-        private static string Quit(Process program, string input = "")
+        internal static string Quit(Process program, string input = "")
         {
             program.StandardInput.Write(input);
             program.StandardInput.Close();

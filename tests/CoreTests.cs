@@ -155,11 +155,11 @@ namespace Jalmebex.PhonoWriter.Tests
             Assert.Equal("suis", _dictionary.Controller.PairsController.ResearchByFirstWord(je).OrderByDescending(p => p.Occurrence).First().GetNextWord().Text);
         }
 
-        [Fact]
-        public void MigrateDatabase_BringsA20DatabaseToTheCurrentSchemaKeepingData()
+        /// <summary>
+        /// A user database as version 2.0 wrote it
+        /// </summary>
+        internal static void CreateVersion20Database(string file)
         {
-            string file = _dictionary.DatabaseFile;
-            File.Delete(file);
             using (var old = new SQLiteConnection(file))
             {
                 foreach (var sql in new[]
@@ -179,6 +179,14 @@ namespace Jalmebex.PhonoWriter.Tests
                     old.Execute(sql);
                 }
             }
+        }
+
+        [Fact]
+        public void MigrateDatabase_BringsA20DatabaseToTheCurrentSchemaKeepingData()
+        {
+            string file = _dictionary.DatabaseFile;
+            File.Delete(file);
+            CreateVersion20Database(file);
 
             var service = new DesktopUpdateService(_dictionary.LogService, new Version("2.3.0"), "c.xml", "img", "d.db", file);
             service.MigrationStrings = Enumerable.Range(1, 7).Select(i => "step " + i).ToArray();

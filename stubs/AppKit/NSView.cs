@@ -296,7 +296,21 @@ namespace AppKit
 
 	public partial class NSProgressIndicator : NSView
 	{
-		public double DoubleValue { get; set; }
+		private double _value;
+
+		/// <summary>
+		/// A new value shows on the host's screen with the window's labels while the window is visible
+		/// </summary>
+		public double DoubleValue
+		{
+			get => _value;
+			set
+			{
+				_value = value;
+				if (Window?.IsVisible == true)
+					Host.Out($"{Window.Name}: {string.Join(" | ", Window.Labels)} ({value:0}%)");
+			}
+		}
 
 		public bool IsAnimating { get; private set; }
 

@@ -137,11 +137,16 @@ namespace AppKit
 				return;
 			ContentViewController?.ViewWillAppear();
 			_visible = true;
-			var labels = NSView.All(ContentView).OfType<NSTextField>().Where(t => !(t is NSComboBox) && !t.Editable && !t.Hidden && t.StringValue != "").Select(t => t.StringValue).ToList();
+			var labels = Labels;
 			Host.Out($"Window shown: {Name}" + (labels.Count > 0 ? $" ({string.Join(" | ", labels)})" : ""));
 			foreach (var table in NSView.All(ContentView).OfType<NSTableView>())
 				Host.Reloaded(table);
 		}
+
+		/// <summary>
+		/// What the window's labels read
+		/// </summary>
+		internal List<string> Labels => NSView.All(ContentView).OfType<NSTextField>().Where(t => !(t is NSComboBox) && !t.Editable && !t.Hidden && t.StringValue != "").Select(t => t.StringValue).ToList();
 
 		private void Hide(string how)
 		{

@@ -11,9 +11,9 @@ namespace Jalmebex.PhonoWriter.Shared
         public string COLOR = "#1565C0";
 
         /// <summary>
-        /// Port of the predictions server other PhonoWriter clients connect to.
+        /// Port of the predictions server other PhonoWriter clients connect to (PHONOWRITER_SERVER_PORT overrides it).
         /// </summary>
-        public int SERVER_PORT = 5720;
+        public int SERVER_PORT = int.TryParse(Environment.GetEnvironmentVariable("PHONOWRITER_SERVER_PORT"), out var port) ? port : 5720;
 
         /// <summary>
         /// Requests a client may have waiting before the server stops taking its new ones.

@@ -96,7 +96,7 @@ namespace Jalmebex.PhonoWriter.Core.Services
             try
             {
                 using var client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
-                return await get(client, url.TrimEnd('/') + "/" + resource);
+                return await get(client, url.TrimEnd('/') + "/" + resource).ConfigureAwait(false);
             }
             catch (Exception e) when (e is HttpRequestException or TaskCanceledException)
             {

@@ -61,8 +61,8 @@ namespace Jalmebex.PhonoWriter.Mac
 
         partial void RemoveProviderButton_Clicked(NSObject sender)
         {
-            RemoveProvider(ProvidersTableView.SelectedRow);
             string url = ProvidersTableView.SelectedCell.StringValue;
+            RemoveProvider(ProvidersTableView.SelectedRow);
             App.PredictionsProvidersManager.RemoveProvider(url);
             Configuration.Providers.Remove(url);
         }

@@ -1,12 +1,19 @@
 using AppKit;
 using Jalmebex.PhonoWriter.Mac.Windows;
+using Jalmebex.PhonoWriter.Core.Services.Log;
 using Jalmebex.PhonoWriter.Shared;
+using Jalmebex.PhonoWriter.Shared.Predictions.Providers;
 using Jalmebex.PhonoWriter.Shared.Predictions.Predictors;
+using Jalmebex.PhonoWriter.Shared.Services;
 using Jalmebex.PhonoWriter.Shared.Services.SpyService;
 using Jalmebex.PhonoWriter.Shared.Windows;
 using System;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime;
 using System.Security.Cryptography;
+using System.Text.RegularExpressions;
+using System.Threading;
 using static System.Net.Mime.MediaTypeNames;
 
 namespace Jalmebex.PhonoWriter.Mac
@@ -149,6 +156,7 @@ namespace Jalmebex.PhonoWriter.Mac
 
         public override void Dispose()
         {
+            _serverService?.Stop();
             base.Dispose();
             if (MainViewController != null)
             {
@@ -208,6 +216,8 @@ namespace Jalmebex.PhonoWriter.Mac
 
         protected override void InitializeWindows()
         {
+            AddRemoteProviders();
+
             this.DispatchToUI(() =>
             {
 
@@ -241,10 +251,46 @@ namespace Jalmebex.PhonoWriter.Mac
             _macRelationshipPredictor = new MacRelationshipPredictor();
             PredictionsService.OverrideRelationshipPredictor(_macRelationshipPredictor);
 
+            StartServer();
+
             SpyService.CaretPositionFound += SpyService_CaretPositionFound1;
             SpyService.TogglePredictionWindowsRequested += SpyService_TogglePredictionWindowsRequested;
         }
         MacRelationshipPredictor _macRelationshipPredictor;
+        ServerService _serverService;
+
+        /// <summary>
+        /// Adds back the remote providers kept in the configuration, as the configuration window adds them
+        /// </summary>
+        private void AddRemoteProviders()
+        {
+            foreach (string url in ((Configuration)Configuration).Providers)
+            {
+                Match match = Regex.Match(url, "([^\\:]+):([0-9]{4,5})");
+                if (match.Success)
+                    PredictionsProvidersManager.AddProvider(url, new RemoteProvider(match.Groups[1].Value, Int32.Parse(match.Groups[2].Value)));
+            }
+        }
+
+        /// <summary>
+        /// Serves predictions to other PhonoWriter clients until the application exits
+        /// </summary>
+        private void StartServer()
+        {
+            var server = _serverService = new ServerService(LogService, PredictionsService, IPAddress.Any, Constants.SERVER_PORT,
+                Constants.SERVER_MAX_INCOMPLETE_REQUESTS, Constants.SERVER_MIN_TIME_BETWEEN_REQUESTS);
+            new Thread(() =>
+            {
+                try
+                {
+                    server.Start();
+                }
+                catch (SocketException e) // port already taken, or server stopped
+                {
+                    new Log(LogService, nameof(ServerService)).Info(e.Message);
+                }
+            }) { IsBackground = true, Name = nameof(ServerService) }.Start();
+        }
 
         private void SpyService_TogglePredictionWindowsRequested(object sender, EventArgs e)
         {
