@@ -10,7 +10,7 @@ using Xunit;
 namespace Jalmebex.PhonoWriter.Tests
 {
     /// <summary>
-    /// Update check against the web stand-in, database migration and dictionary check at start
+    /// Update check, database migration and dictionary check
     /// </summary>
     public class UpdateTests : AppTest
     {
@@ -38,7 +38,6 @@ namespace Jalmebex.PhonoWriter.Tests
             Environment.SetEnvironmentVariable("PHONOWRITER_UPDATE_URL", null);
             server.Kill();
             server.WaitForExit();
-            server.Dispose();
         }
 
         [Fact]
@@ -91,8 +90,7 @@ namespace Jalmebex.PhonoWriter.Tests
             Assert.Equal(steps, output.Where(l => l.StartsWith("ProgressionWindow:")));
             var order = new[] { "ProgressionWindow: " + Strings.DatabaseMigration6, "Window hidden: ProgressionWindow", "Window shown: PredictionsWindow" }
                 .Select(line => output.FindIndex(l => l.StartsWith(line))).ToList();
-            Assert.DoesNotContain(-1, order);
-            Assert.Equal(order.OrderBy(i => i), order);
+            Assert.Equal(order.OrderBy(i => i).Where(i => i >= 0), order);
             Assert.Contains("  F1  Phonétique", output.SkipWhile(l => l != "> fonetik"));
             Assert.Contains(Newer, output);
             Assert.True(File.Exists(Path.Combine(home, "Downloads/PhonoWriter-2.4.0.pkg")));

@@ -9,7 +9,7 @@ namespace Jalmebex.PhonoWriter.Shared.Predictions.Providers
     /// </summary>
     public class LocalProvider : PredictionsProvider
     {
-        private const int ClientId = 0;
+        private static int _lastClientId;
         private readonly PredictionsService _predictionsService;
 
         public LocalProvider(PredictionsService predictionsService)
@@ -19,7 +19,10 @@ namespace Jalmebex.PhonoWriter.Shared.Predictions.Providers
 
         public override Task<List<string>> Request(PredictionsRequest request, CancellationToken cancellationToken)
         {
-            return Task.Run(() => _predictionsService.Request(ClientId, request).Predictions, cancellationToken);
+            // A client's request cancels its previous one, and queued requests start in no set order:
+            // each request is a client of its own, so that an older one starting late doesn't cancel the newer
+            int clientId = Interlocked.Decrement(ref _lastClientId);
+            return Task.Run(() => _predictionsService.Request(clientId, request).Predictions, cancellationToken);
         }
     }
 }
