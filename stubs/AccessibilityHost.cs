@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using CoreFoundation;
 using CoreGraphics;
@@ -12,15 +11,6 @@ namespace AppKit
 	public static partial class Host
 	{
 		private const string Library = "ApplicationServices";
-
-		/// <summary>
-		/// Modifier keys (left and right) and their flag: they change the flags rather than type
-		/// </summary>
-		private static readonly Dictionary<ushort, CGEventFlags> _modifiers = new Dictionary<ushort, CGEventFlags>
-		{
-			[56] = CGEventFlags.Shift, [60] = CGEventFlags.Shift, [59] = CGEventFlags.Control, [62] = CGEventFlags.Control,
-			[58] = CGEventFlags.Alternate, [61] = CGEventFlags.Alternate, [55] = CGEventFlags.Command, [54] = CGEventFlags.Command,
-		};
 
 		private static readonly HashSet<Assembly> _mapped = new HashSet<Assembly>();
 
@@ -50,32 +40,32 @@ namespace AppKit
 		/// </summary>
 		public static bool OtherApplicationReadable { set => AXStandInSetReadable(value); }
 
-		[ModuleInitializer]
-		internal static void InstallAccessibility()
+		/// <summary>
+		/// The pretend editor's text
+		/// </summary>
+		public static string OtherApplicationText()
 		{
-			KeyThroughTaps = ThroughTaps;
-			KeyToOtherApplication = (key, characters) =>
-			{
-				var eventRef = KeyEvent(key, characters, true, 0);
-				CGEventPost(CGEventTapLocation.HID, eventRef);
-				CFRelease(eventRef);
-			};
-			OtherApplicationText = () =>
-			{
-				var text = AXStandInText(out var length);
-				return length == 0 ? string.Empty : Marshal.PtrToStringUni(text, (int)length);
-			};
-			Installing = MapFrameworks;
+			var text = AXStandInText(out var length);
+			return length == 0 ? string.Empty : Marshal.PtrToStringUni(text, (int)length);
 		}
 
 		/// <summary>
-		/// Gives the key to every enabled tap; true when one swallowed it
+		/// A key down typed into the pretend editor
 		/// </summary>
-		private static bool ThroughTaps(ushort key, string characters, bool keyDown, ulong flags)
+		private static void TypeInOtherApplication(ushort key, string characters)
 		{
-			var modifier = _modifiers.TryGetValue(key, out var flag);
-			var type = modifier ? CGEventType.FlagsChanged : keyDown ? CGEventType.KeyDown : CGEventType.KeyUp;
-			var eventRef = KeyEvent(key, characters, keyDown, modifier && keyDown ? (CGEventFlags)flags | flag : modifier ? (CGEventFlags)flags & ~flag : (CGEventFlags)flags);
+			var eventRef = KeyEvent(key, characters, true, 0);
+			CGEventPost(CGEventTapLocation.HID, eventRef);
+			CFRelease(eventRef);
+		}
+
+		/// <summary>
+		/// Gives the key to every enabled tap; true when one swallowed it. A modifier key (no characters) changes the flags
+		/// </summary>
+		private static bool ThroughTaps(ushort key, string characters, bool keyDown, CGEventFlags flags)
+		{
+			var type = characters.Length == 0 ? CGEventType.FlagsChanged : keyDown ? CGEventType.KeyDown : CGEventType.KeyUp;
+			var eventRef = KeyEvent(key, characters, keyDown, flags);
 			CFMachPort[] taps;
 
 			lock (CFMachPort.Taps)
@@ -98,7 +88,7 @@ namespace AppKit
 		private static IntPtr KeyEvent(ushort key, string characters, bool keyDown, CGEventFlags flags)
 		{
 			var eventRef = CGEventCreateKeyboardEvent(IntPtr.Zero, key, keyDown);
-			CGEventKeyboardSetUnicodeString(eventRef, characters?.Length ?? 0, characters ?? string.Empty);
+			CGEventKeyboardSetUnicodeString(eventRef, characters.Length, characters);
 			CGEventSetFlags(eventRef, flags);
 			return eventRef;
 		}
@@ -106,7 +96,7 @@ namespace AppKit
 		/// <summary>
 		/// AXAPI imports Apple's frameworks by their macOS paths: the assemblies built on this stand-in find its library there instead
 		/// </summary>
-		private static void MapFrameworks()
+		internal static void MapFrameworks()
 		{
 			AppDomain.CurrentDomain.AssemblyLoad += (sender, e) => MapFrameworks(e.LoadedAssembly);
 

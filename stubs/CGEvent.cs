@@ -6,7 +6,6 @@ namespace CoreGraphics
 {
 	public enum CGEventType : uint
 	{
-		Null = 0,
 		KeyDown = 10,
 		KeyUp = 11,
 		FlagsChanged = 12,
@@ -33,19 +32,16 @@ namespace CoreGraphics
 	{
 		HID,
 		Session,
-		AnnotatedSession,
 	}
 
 	public enum CGEventTapPlacement
 	{
 		HeadInsert,
-		TailAppend,
 	}
 
 	public enum CGEventTapOptions
 	{
 		Default,
-		ListenOnly,
 	}
 
 	public sealed class CGEvent

@@ -7,6 +7,7 @@ using System.Reflection;
 using AppKit;
 using Jalmebex.PhonoWriter.Core.Database;
 using Jalmebex.PhonoWriter.Mac;
+using Jalmebex.PhonoWriter.Mac.Services.SpyService;
 using Xunit;
 using SharedApp = Jalmebex.PhonoWriter.Shared.App;
 
@@ -70,6 +71,21 @@ namespace Jalmebex.PhonoWriter.Tests
             DatabaseController.Current = database;
         }
 
+        protected List<string> Predictions => App.PredictionsViewController.Predictions;
+
+        protected static NSTableView PredictionsTable => Host.Find<NSTableView>("PredictionsTableView");
+
+        /// <summary>
+        /// Makes the pretend editor frontmost, empty, the current text provider, with no predictions shown
+        /// </summary>
+        protected void StartInAnEmptyOtherApplication()
+        {
+            Host.Type("{activate:TextEdit}");
+            Host.Run(() => AXAPI.SetStringAttribute(((Default)App.SpyService.DefaultProcess).FocusedElement, AXAPI.AXAttributes.AXValue, ""));
+            Host.Type("x{Backspace}");
+            Host.Type("{Escape}");
+        }
+
         protected static T Outlet<T>(object owner, string name) =>
             (T)owner.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
 
@@ -88,8 +104,6 @@ namespace Jalmebex.PhonoWriter.Tests
         }
 
         private PWTextView Editor => App.MainViewController.Editor;
-
-        private NSTableView Predictions => Host.Find<NSTableView>("PredictionsTableView");
 
         [Fact]
         public void J1_StartCreatesTheUserFilesAndShowsTheWindows()
@@ -117,19 +131,19 @@ namespace Jalmebex.PhonoWriter.Tests
             });
 
             Host.Type("bonj");
-            Assert.Equal("Bonjour", App.PredictionsViewController.Predictions[0]);
+            Assert.Equal("Bonjour", Predictions[0]);
             Host.Type("{F1}");
             Assert.Equal("Bonjour ", Editor.Value);
 
             Host.Type("bonj");
-            Assert.Equal("bonjour", App.PredictionsViewController.Predictions[0]);
+            Assert.Equal("bonjour", Predictions[0]);
             Host.DoubleClick("PredictionsTableView", 0);
             Assert.Equal("Bonjour bonjour ", Editor.Value);
 
             Host.Type("bonj");
-            Assert.NotEqual(0, Predictions.RowCount);
+            Assert.NotEqual(0, PredictionsTable.RowCount);
             Host.Type("{Escape}");
-            Assert.Equal(0, Predictions.RowCount);
+            Assert.Equal(0, PredictionsTable.RowCount);
             Assert.Equal("Bonjour bonjour bonj", Editor.Value);
         }
 
@@ -204,10 +218,16 @@ namespace Jalmebex.PhonoWriter.Tests
         }
 
         [Fact]
-        public void J19_EndOfInputHidesTheWindowsAndSavesTheConfiguration()
+        public void J1_J19_SecondInstanceAlertsAlreadyRunning_EndOfInputHidesTheWindowsAndSavesTheConfiguration()
         {
             var home = AppFixture.NewHome();
             using var program = Launch(home);
+            while (program.StandardOutput.ReadLine() is string line && !line.StartsWith("Window shown: MainWindow"))
+            {
+            }
+            using var second = Launch(AppFixture.NewHome());
+            Assert.Contains("Alert: PhonoWriter | There is already an instance running.", Quit(second));
+
             var output = Quit(program, "{activate:PhonoWriter}\nbonj\n");
 
             Assert.Equal(0, program.ExitCode);
@@ -215,18 +235,6 @@ namespace Jalmebex.PhonoWriter.Tests
             Assert.Contains("Window hidden: MainWindow", output);
             Assert.Contains("Window hidden: PredictionsWindow", output);
             Assert.Contains("<Version>2.3.0</Version>", File.ReadAllText(Path.Combine(home, ".local/share/PhonoWriter/configuration.xml")));
-        }
-
-        [Fact]
-        public void J1_SecondInstanceAlertsAlreadyRunning()
-        {
-            using var first = Launch(AppFixture.NewHome());
-            while (first.StandardOutput.ReadLine() is string line && !line.StartsWith("Window shown: MainWindow"))
-            {
-            }
-            using var second = Launch(AppFixture.NewHome());
-            Assert.Contains("Alert: PhonoWriter | There is already an instance running.", Quit(second));
-            Quit(first);
         }
     }
 }

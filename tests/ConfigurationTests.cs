@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -6,8 +5,6 @@ using System.Reflection;
 using System.Text.Json;
 using System.Threading;
 using AppKit;
-using Jalmebex.PhonoWriter.Mac;
-using Jalmebex.PhonoWriter.Mac.Services.SpyService;
 using Jalmebex.PhonoWriter.Shared.Predictions;
 using Jalmebex.PhonoWriter.Shared.Services;
 using Xunit;
@@ -18,12 +15,8 @@ namespace Jalmebex.PhonoWriter.Tests
     {
         public ConfigurationTests(AppFixture fixture) : base(fixture)
         {
-            Host.Type("{activate:TextEdit}");
-            Host.Run(() => AXAPI.SetStringAttribute(((Default)App.SpyService.DefaultProcess).FocusedElement, AXAPI.AXAttributes.AXValue, ""));
-            Host.Type("{Escape}");
+            StartInAnEmptyOtherApplication();
         }
-
-        private List<string> Predictions => App.PredictionsViewController.Predictions;
 
         private string Saved => File.ReadAllText(App.Constants.CONFIGURATION_FILE);
 

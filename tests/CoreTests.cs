@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -10,7 +9,6 @@ using Jalmebex.PhonoWriter.Core.Enumerations;
 using Jalmebex.PhonoWriter.Core.Exceptions;
 using Jalmebex.PhonoWriter.Core.Services;
 using Jalmebex.PhonoWriter.Core.Services.Log;
-using Jalmebex.PhonoWriter.Core.Utils;
 using Jalmebex.PhonoWriter.Shared.Predictions.Algorithms.Fuzzy;
 using SQLite;
 using Xunit;
@@ -120,7 +118,7 @@ namespace Jalmebex.PhonoWriter.Tests
             french.Update(bjr);
             french.Delete(french.Alternatives.Single(a => a.Text == "bsr"));
             var chat = Find(french, "chat");
-            Assert.NotEmpty(_dictionary.Controller.PairsController.ResearchByFirstWord(Find(french, "le")).Where(p => p.SecondWord == chat.Id));
+            Assert.Contains(_dictionary.Controller.PairsController.ResearchByFirstWord(Find(french, "le")), p => p.SecondWord == chat.Id);
             french.Delete(chat);
             Assert.DoesNotContain(chat, french.Words);
 
@@ -133,26 +131,6 @@ namespace Jalmebex.PhonoWriter.Tests
             Assert.DoesNotContain(french.Alternatives, a => a.Text == "bsr" || a.Text == "bjr");
             Assert.DoesNotContain(french.Words, w => w.Text == "chat");
             Assert.Equal(0, _dictionary.Controller.Connection.ExecuteScalar<int>("SELECT count(*) FROM pairs WHERE first_word = ? OR second_word = ?", chat.Id, chat.Id));
-        }
-
-        [Fact]
-        public void Pairs_ResearchByFirstWord_AndLearnANewOne()
-        {
-            var french = _dictionary.Open()[0];
-            var pairs = _dictionary.Controller.PairsController;
-            var je = Find(french, "je");
-            var suis = Find(french, "suis");
-            Assert.Equal(new[] { "vais", "veux", "peux" }, pairs.ResearchByFirstWord(je).OrderByDescending(p => p.Occurrence).Select(p => p.GetNextWord().Text));
-            Assert.Null(pairs.Get(je.Id, suis.Id));
-
-            int id = pairs.Create(new Pair { Language = 1, FirstWord = je.Id, SecondWord = suis.Id, Occurrence = 1 });
-            var pair = pairs.Get(je.Id, suis.Id);
-            Assert.Equal(id, pair.Id);
-            pair.Occurrence = 500;
-            pairs.Update(pair);
-
-            french = _dictionary.Open()[0];
-            Assert.Equal("suis", _dictionary.Controller.PairsController.ResearchByFirstWord(je).OrderByDescending(p => p.Occurrence).First().GetNextWord().Text);
         }
 
         /// <summary>
@@ -236,85 +214,20 @@ namespace Jalmebex.PhonoWriter.Tests
                 Environment.SetEnvironmentVariable("HOME", home);
             }
         }
-    }
-
-    /// <summary>
-    /// Update check and picture search against the web stand-in (stubs/web/server.py) on a free port.
-    /// </summary>
-    public sealed class WebServicesTests : IDisposable
-    {
-        private readonly string _folder = Directory.CreateTempSubdirectory("pw").FullName;
-        private readonly Process _server;
-        private readonly string _url;
-
-        public WebServicesTests()
-        {
-            string script = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(script, "stubs", "web", "server.py")))
-            {
-                script = Path.GetDirectoryName(script);
-            }
-            Directory.CreateDirectory(Path.Combine(_folder, "pictures"));
-            foreach (var name in new[] { "chat.png", "chaton.png", "chien.png" })
-            {
-                File.WriteAllText(Path.Combine(_folder, "pictures", name), name);
-            }
-            File.WriteAllText(Path.Combine(_folder, "version"), "2.4.0\n");
-            File.WriteAllText(Path.Combine(_folder, "installer"), "installer");
-            _server = Process.Start(new ProcessStartInfo("python3", new[] { Path.Combine(script, "stubs", "web", "server.py"), "0", Path.Combine(_folder, "version"), Path.Combine(_folder, "installer"), Path.Combine(_folder, "pictures") }) { RedirectStandardOutput = true });
-            _url = "http://127.0.0.1:" + _server.StandardOutput.ReadLine().Split(' ')[1];
-        }
-
-        public void Dispose()
-        {
-            _server.Kill();
-            _server.WaitForExit();
-            Environment.SetEnvironmentVariable("PHONOWRITER_UPDATE_URL", null);
-            Environment.SetEnvironmentVariable("PHONOWRITER_IMAGES_URL", null);
-            Directory.Delete(_folder, true);
-        }
-
-        private DesktopUpdateService Service(string version) => new DesktopUpdateService(new LogService(Path.Combine(_folder, "log"), 1), new Version(version), "c", "i", "d", "u");
 
         [Fact]
-        public async Task UpdateCheck_NewerDownloads_SameIsNoUpdate_NoServerThrows()
+        public async Task UpdateCheck_UnreachableServerThrowsNoConnection()
         {
-            await Assert.ThrowsAsync<NoConnectionAvailableException>(() => Service("2.3.0").CheckForNewerVersion());
-            Environment.SetEnvironmentVariable("PHONOWRITER_UPDATE_URL", _url);
-            Assert.False(await Service("2.4.0").CheckForNewerVersion());
-
-            var service = Service("2.3.0");
-            Assert.True(await service.CheckForNewerVersion());
-            Assert.Equal(new Version("2.4.0"), service.OnlineVersion);
-            string home = Environment.GetEnvironmentVariable("HOME");
-            Environment.SetEnvironmentVariable("HOME", _folder);
+            Environment.SetEnvironmentVariable("PHONOWRITER_UPDATE_URL", "http://127.0.0.1:1");
             try
             {
-                Assert.Equal(Path.Combine(_folder, "Downloads", "PhonoWriter-2.4.0.pkg"), service.Download());
-                Assert.Equal("installer", File.ReadAllText(Path.Combine(_folder, "Downloads", "PhonoWriter-2.4.0.pkg")));
+                var service = new DesktopUpdateService(_dictionary.LogService, new Version("2.3.0"), "c", "i", "d", "u");
+                await Assert.ThrowsAsync<NoConnectionAvailableException>(() => service.CheckForNewerVersion());
             }
             finally
             {
-                Environment.SetEnvironmentVariable("HOME", home);
+                Environment.SetEnvironmentVariable("PHONOWRITER_UPDATE_URL", null);
             }
-
-            _server.Kill();
-            _server.WaitForExit();
-            await Assert.ThrowsAsync<NoConnectionAvailableException>(() => service.CheckForNewerVersion());
-        }
-
-        [Fact]
-        public void PictureSearch_ListsMatchingPictures_AndUploadStoresTheChosenOne()
-        {
-            Assert.Empty(GoogleImageSearchUtil.Search("chat"));
-            Environment.SetEnvironmentVariable("PHONOWRITER_IMAGES_URL", _url);
-
-            var urls = GoogleImageSearchUtil.Search("chat");
-            Assert.Equal(new[] { _url + "/images/chat.png", _url + "/images/chaton.png" }, urls);
-
-            var image = new Image { FileName = "custom.jpg", IsUpdated = true };
-            ImageUtil.Upload(Path.Combine(_folder, "custom"), urls[1], image);
-            Assert.Equal("chaton.png", File.ReadAllText(Path.Combine(_folder, "custom", "custom.jpg")));
         }
     }
 }

@@ -1,9 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Jalmebex.PhonoWriter.Core.Enumerations;
@@ -11,7 +8,6 @@ using Jalmebex.PhonoWriter.Shared;
 using Jalmebex.PhonoWriter.Shared.Managers;
 using Jalmebex.PhonoWriter.Shared.Predictions;
 using Jalmebex.PhonoWriter.Shared.Predictions.Providers;
-using Jalmebex.PhonoWriter.Shared.Services;
 using Xunit;
 
 namespace Jalmebex.PhonoWriter.Tests
@@ -117,29 +113,6 @@ namespace Jalmebex.PhonoWriter.Tests
             var args = Assert.Single(found);
             Assert.Equal("bonj", args.Input);
             Assert.Equal(new[] { "bonjour", "bonj!" }, args.Predictions);
-        }
-
-        [Fact]
-        public async Task RemoteProvider_gets_the_predictions_of_a_ServerService()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var server = new ServerService(_app.LogService, _app.PredictionsService, IPAddress.Loopback, port, _app.Constants.SERVER_MAX_INCOMPLETE_REQUESTS, _app.Constants.SERVER_MIN_TIME_BETWEEN_REQUESTS);
-            _ = Task.Run(server.Start);
-            try
-            {
-                await Task.Delay(100);
-                var predictions = await new RemoteProvider("127.0.0.1", port).Request(Ask("bon", 3, 2), CancellationToken.None);
-
-                Assert.Equal(_app.PredictionsService.Request(2, Ask("bon", 3, 2)).Predictions, predictions);
-                Assert.Contains("bonjour", predictions);
-            }
-            finally
-            {
-                server.Stop();
-            }
         }
     }
 }

@@ -1,8 +1,6 @@
-using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using AppKit;
-using Jalmebex.PhonoWriter.Mac;
-using Jalmebex.PhonoWriter.Mac.Services.SpyService;
 using Xunit;
 
 namespace Jalmebex.PhonoWriter.Tests
@@ -14,12 +12,8 @@ namespace Jalmebex.PhonoWriter.Tests
     {
         public SpeechTests(AppFixture fixture) : base(fixture)
         {
-            Host.Type("{activate:TextEdit}");
-            Host.Run(() => AXAPI.SetStringAttribute(((Default)App.SpyService.DefaultProcess).FocusedElement, AXAPI.AXAttributes.AXValue, ""));
-            Host.Type("{Escape}");
+            StartInAnEmptyOtherApplication();
         }
-
-        private List<string> Predictions => App.PredictionsViewController.Predictions;
 
         [Fact]
         public void J7_AuditionSpeaksTheSelectionReadingTheTypedWordAndAKeyStopsIt()
@@ -59,7 +53,8 @@ namespace Jalmebex.PhonoWriter.Tests
             try
             {
                 Host.Type("la maison");
-                Assert.Contains("maison", Predictions);
+                // The first recognition reads the word list: the predictions may come after the line settled
+                Assert.True(SpinWait.SpinUntil(() => Predictions.Contains("maison"), 10000));
                 Assert.Equal("maison", File.ReadAllText(Path.Combine(Path.GetTempPath(), "maison".GetHashCode() + ".aiff")));
 
                 Host.Type(" m");

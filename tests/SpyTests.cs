@@ -5,7 +5,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using AppKit;
 using Jalmebex.PhonoWriter.Mac;
-using Jalmebex.PhonoWriter.Mac.Services.SpyService;
 using Jalmebex.PhonoWriter.Shared.Predictions;
 using Jalmebex.PhonoWriter.Shared.Predictions.Providers;
 using Xunit;
@@ -19,14 +18,8 @@ namespace Jalmebex.PhonoWriter.Tests
     {
         public SpyTests(AppFixture fixture) : base(fixture)
         {
-            Host.Type("{activate:TextEdit}");
-            Host.Run(() => AXAPI.SetStringAttribute(((Default)App.SpyService.DefaultProcess).FocusedElement, AXAPI.AXAttributes.AXValue, ""));
-            Host.Type("{Escape}");
+            StartInAnEmptyOtherApplication();
         }
-
-        private List<string> Predictions => App.PredictionsViewController.Predictions;
-
-        private NSTableView Table => Host.Find<NSTableView>("PredictionsTableView");
 
         private class Probe : PredictionsProvider
         {
@@ -82,9 +75,9 @@ namespace Jalmebex.PhonoWriter.Tests
             var (first, last) = (Predictions[0], Predictions.Count - 1);
             Assert.True(last > 0);
             Host.Type("{Shift+Down}");
-            Assert.Equal(0, Table.SelectedRow);
+            Assert.Equal(0, PredictionsTable.SelectedRow);
             Host.Type("{Shift+Up}");
-            Assert.Equal(last, Table.SelectedRow);
+            Assert.Equal(last, PredictionsTable.SelectedRow);
             Host.Type("{Shift+Down}");
             Host.Type("{Return}{Down}{F12}");
             Assert.Equal("dis bonjour bo", Host.OtherApplicationText());
@@ -93,7 +86,7 @@ namespace Jalmebex.PhonoWriter.Tests
 
             Host.Type("bo");
             Host.Type("{Escape}");
-            Assert.Equal(0, Table.RowCount);
+            Assert.Equal(0, PredictionsTable.RowCount);
             Host.Type("{Return}");
             Assert.Equal($"dis bonjour {first} bo\n", Host.OtherApplicationText());
 
@@ -104,7 +97,7 @@ namespace Jalmebex.PhonoWriter.Tests
             });
             Host.Type("bo");
             Host.Type("{Shift+Down}");
-            Assert.Equal(0, Table.SelectedRow);
+            Assert.Equal(0, PredictionsTable.SelectedRow);
         }
 
         [Fact]
@@ -132,9 +125,9 @@ namespace Jalmebex.PhonoWriter.Tests
         {
             Host.Type("bonj");
             Host.Type("{activate:PhonoWriter}");
-            Assert.NotEqual(0, Table.RowCount);
+            Assert.NotEqual(0, PredictionsTable.RowCount);
             Host.Type("{activate:TextEdit}");
-            Assert.Equal(0, Table.RowCount);
+            Assert.Equal(0, PredictionsTable.RowCount);
 
             var window = App.PredictionsWindowController.Window;
             Host.Type("{Command+Option+P}");

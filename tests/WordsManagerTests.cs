@@ -35,7 +35,7 @@ namespace Jalmebex.PhonoWriter.Tests
                 App.PredictionsWindowController.PredictionsDefinition = App.PredictionsWindowController.PredictionsPicture = true;
             });
             Host.Type(text);
-            return App.PredictionsViewController.Predictions;
+            return Predictions;
         }
 
         [Fact]
@@ -56,7 +56,7 @@ namespace Jalmebex.PhonoWriter.Tests
             Host.Type("{close}");
 
             Assert.Contains("Zorglub", Predict("zrglb"));
-            Host.Select("PredictionsTableView", App.PredictionsViewController.Predictions.IndexOf("Zorglub"));
+            Host.Select("PredictionsTableView", Predictions.IndexOf("Zorglub"));
             Assert.Equal("Un mot inventé.", Outlet<NSTextView>(App.PredictionsViewController, "DefinitionTextView").Value);
 
             App.LanguagessManager.Initialize();
@@ -91,7 +91,7 @@ namespace Jalmebex.PhonoWriter.Tests
                 Host.Type("{close}");
 
                 Predict("ell");
-                Host.Select("PredictionsTableView", App.PredictionsViewController.Predictions.IndexOf("Elle"));
+                Host.Select("PredictionsTableView", Predictions.IndexOf("Elle"));
                 Host.Click("BtnAddImage");
                 Host.DoubleClick("PicturesTableView", 0);
                 Assert.Equal("elle", File.ReadAllText(Custom(Outlet<WordImageView>(App.PredictionsViewController, "PictoImageView").Image.Name)));

@@ -8,26 +8,26 @@ using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Text.RegularExpressions;
 using System.Threading;
+using CoreGraphics;
 using Foundation;
 
 namespace AppKit
 {
 	public static partial class Host
 	{
-		public const string PhonoWriter = "PhonoWriter";
+		internal const string PhonoWriter = "PhonoWriter";
 		private const string Ansi = "asdfhgzxcv\0bqweryt123465=97-80]ou[ip\0lj'k;\\,/nm.\t `";
 		private const string ShiftedAnsi = "ASDFHGZXCV\0BQWERYT!@#$^%+(&_*)}OU{IP\0LJ\"K:|<?NM>\t ~";
 		private static readonly Dictionary<string, (ushort Code, string Characters)> _keys = new Dictionary<string, (ushort, string)>(StringComparer.OrdinalIgnoreCase)
 		{
-			["Return"] = (36, "\r"), ["Enter"] = (76, "\u0003"), ["Tab"] = (48, "\t"), ["Space"] = (49, " "), ["Backspace"] = (51, "\u007f"), ["Delete"] = (51, "\u007f"),
+			["Return"] = (36, "\r"), ["Enter"] = (76, "\u0003"), ["Tab"] = (48, "\t"), ["Space"] = (49, " "), ["Backspace"] = (51, "\u007f"),
 			["Escape"] = (53, "\u001b"), ["Left"] = (123, "\uf702"), ["Right"] = (124, "\uf703"), ["Down"] = (125, "\uf701"), ["Up"] = (126, "\uf700"),
 			["F1"] = (122, "\uf704"), ["F2"] = (120, "\uf705"), ["F3"] = (99, "\uf706"), ["F4"] = (118, "\uf707"), ["F5"] = (96, "\uf708"), ["F6"] = (97, "\uf709"),
 			["F7"] = (98, "\uf70a"), ["F8"] = (100, "\uf70b"), ["F9"] = (101, "\uf70c"), ["F10"] = (109, "\uf70d"), ["F11"] = (103, "\uf70e"), ["F12"] = (111, "\uf70f"),
 		};
-		private static readonly Dictionary<string, (ushort Code, ulong Flag)> _modifierKeys = new Dictionary<string, (ushort, ulong)>(StringComparer.OrdinalIgnoreCase)
+		private static readonly Dictionary<string, (ushort Code, CGEventFlags Flag)> _modifierKeys = new Dictionary<string, (ushort, CGEventFlags)>(StringComparer.OrdinalIgnoreCase)
 		{
-			["Shift"] = (56, 0x20000), ["Control"] = (59, 0x40000), ["Ctrl"] = (59, 0x40000), ["Option"] = (58, 0x80000), ["Alt"] = (58, 0x80000),
-			["Command"] = (55, 0x100000), ["Cmd"] = (55, 0x100000),
+			["Shift"] = (56, CGEventFlags.Shift), ["Control"] = (59, CGEventFlags.Control), ["Option"] = (58, CGEventFlags.Alternate), ["Command"] = (55, CGEventFlags.Command),
 		};
 		private static readonly List<(string Name, NSObject Object)> _names = new List<(string, NSObject)>();
 		private static readonly Dictionary<NSTableView, string> _shownTables = new Dictionary<NSTableView, string>();
@@ -35,16 +35,9 @@ namespace AppKit
 		private static readonly object _startLock = new object();
 		private static bool _inProcess;
 
-		/// <summary>(macOS virtual keycode, characters, key down, CGEventFlags bits) → true when an event tap swallowed the key</summary>
-		public static Func<ushort, string, bool, ulong, bool> KeyThroughTaps;
-		/// <summary>A key down typed into the other application</summary>
-		public static Action<ushort, string> KeyToOtherApplication;
-		public static Func<string> OtherApplicationText;
-		public static string OtherApplicationName = "TextEdit";
-		public static string Frontmost = OtherApplicationName;
-		public static event Action<string> FrontmostChanged;
-		/// <summary>Called once by NSApplication.Init</summary>
-		public static Action Installing;
+		private const string OtherApplicationName = "TextEdit";
+		internal static string Frontmost = OtherApplicationName;
+		internal static event Action<string> FrontmostChanged;
 
 		/// <summary>What the host's screen showed, line by line</summary>
 		public static readonly ConcurrentQueue<string> Screen = new ConcurrentQueue<string>();
@@ -54,7 +47,7 @@ namespace AppKit
 
 		#region Screen
 
-		public static void Out(string line)
+		internal static void Out(string line)
 		{
 			lock (Screen)
 			{
@@ -138,7 +131,7 @@ namespace AppKit
 			foreach (var step in Steps(line))
 				MainLoop.Post(step);
 			Settle(busy);
-			if (Frontmost != PhonoWriter && OtherApplicationText != null)
+			if (Frontmost != PhonoWriter)
 				Out($"{OtherApplicationName}: {OtherApplicationText()}");
 			else if (Frontmost == PhonoWriter && NSWindow.Key?.FirstResponder is NSTextView editor)
 				Out($"{NSWindow.Key.Name}: {editor.Value}");
@@ -160,14 +153,14 @@ namespace AppKit
 					var parts = token.Length > 1 ? token.Split('+') : new[] { token };
 					var key = parts[^1];
 					var modifiers = parts.Take(parts.Length - 1).Select(m => _modifierKeys.TryGetValue(m, out var modifier) ? modifier : throw new ArgumentException("Unknown modifier {" + token + "}")).ToList();
-					var shift = modifiers.Any(m => m.Code == 56);
-					(ushort Code, string Characters, ulong Flag) press;
+					var shift = modifiers.Any(m => m.Flag == CGEventFlags.Shift);
+					(ushort Code, string Characters, CGEventFlags Flag) press;
 					if (_keys.TryGetValue(key, out var special))
 						press = (special.Code, special.Characters, 0);
 					else if (key.Length == 1 && Ansi.IndexOf(key[0]) is var i and >= 0 && key[0] != '\0')
 						press = ((ushort)i, shift ? ShiftedAnsi[i].ToString() : key, 0);
 					else if (key.Length == 1 && ShiftedAnsi.IndexOf(key[0]) is var j and >= 0 && key[0] != '\0')
-						press = ((ushort)j, key, 0x20000);
+						press = ((ushort)j, key, CGEventFlags.Shift);
 					else if (key.Length == 1)
 						press = (10, key, 0);
 					else
@@ -178,9 +171,9 @@ namespace AppKit
 			}
 		}
 
-		private static IEnumerable<Action> Press(List<(ushort Code, ulong Flag)> modifiers, ushort code, string characters, ulong flag)
+		private static IEnumerable<Action> Press(List<(ushort Code, CGEventFlags Flag)> modifiers, ushort code, string characters, CGEventFlags flag)
 		{
-			ulong held = 0;
+			CGEventFlags held = 0;
 			foreach (var modifier in modifiers)
 			{
 				var flags = held |= modifier.Flag;
@@ -200,14 +193,14 @@ namespace AppKit
 		/// A key goes through the event taps, then to the frontmost application: PhonoWriter's key window's first responder,
 		/// or the other application (modifier keys alone type nothing in either)
 		/// </summary>
-		private static void Deliver(ushort code, string characters, bool down, ulong flags)
+		private static void Deliver(ushort code, string characters, bool down, CGEventFlags flags)
 		{
-			if (KeyThroughTaps?.Invoke(code, characters, down, flags) == true || characters.Length == 0)
+			if (ThroughTaps(code, characters, down, flags) || characters.Length == 0)
 				return;
 			if (Frontmost != PhonoWriter)
 			{
 				if (down)
-					KeyToOtherApplication?.Invoke(code, characters);
+					TypeInOtherApplication(code, characters);
 				return;
 			}
 			var window = NSWindow.Key;
@@ -278,7 +271,6 @@ namespace AppKit
 			{
 				case NSControl control: control.PerformClick(null); break;
 				case NSToolbarItem item: item.Click(); break;
-				case NSMenuItem item: NSApplication.SendAction(item._action, item._target, item); break;
 				default: throw new ArgumentException("Nothing to click named " + name);
 			}
 		});

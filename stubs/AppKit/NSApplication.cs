@@ -113,11 +113,7 @@ namespace AppKit
 	{
 		public static readonly NSString NameAqua = new NSString("NSAppearanceNameAqua");
 
-		private NSAppearance(NSString name) { Name = name; }
-
-		public NSString Name { get; }
-
-		public static NSAppearance GetAppearance(NSString name) => new NSAppearance(name);
+		public static NSAppearance GetAppearance(NSString name) => new NSAppearance();
 	}
 
 	public partial class NSApplication : NSResponder
@@ -133,14 +129,12 @@ namespace AppKit
 
 		public NSAppearance Appearance { get; set; }
 
-		public NSWindow KeyWindow => NSWindow.Key;
-
 		public static void Init()
 		{
 			if (_initialized)
 				return;
 			_initialized = true;
-			Host.Installing?.Invoke();
+			Host.MapFrameworks();
 		}
 
 		/// <summary>
@@ -155,7 +149,7 @@ namespace AppKit
 			NSStoryboard.FromName(storyboard, null).LoadApplicationScene();
 			MainLoop.Post(() =>
 			{
-				try { SharedApplication.Delegate?.DidFinishLaunching(new NSNotification("NSApplicationDidFinishLaunchingNotification", SharedApplication)); }
+				try { SharedApplication.Delegate?.DidFinishLaunching(new NSNotification(SharedApplication)); }
 				finally { Host.Launched.Set(); }
 			});
 			Host.StartKeyboard();
@@ -180,7 +174,7 @@ namespace AppKit
 
 		public void Terminate(NSObject sender)
 		{
-			try { Delegate?.WillTerminate(new NSNotification("NSApplicationWillTerminateNotification", this)); }
+			try { Delegate?.WillTerminate(new NSNotification(this)); }
 			catch (Exception e)
 			{
 				Console.Error.WriteLine(e);

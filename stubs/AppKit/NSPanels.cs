@@ -9,7 +9,7 @@ namespace AppKit
 {
 	public enum NSAlertStyle : ulong { Warning, Informational, Critical }
 
-	public enum NSAlertButtonReturn : long { First = 1000, Second = 1001, Third = 1002 }
+	public enum NSAlertButtonReturn : long { First = 1000 }
 
 	public partial class NSFont : NSObject
 	{
@@ -41,7 +41,7 @@ namespace AppKit
 		public NSFont SelectedFont { get; internal set; } = NSFont.UserFontOfSize(NSFont.SystemFontSize);
 	}
 
-	public partial class NSFontPanel : NSPanel
+	public partial class NSFontPanel : NSWindow
 	{
 		public static NSFontPanel SharedFontPanel { get; } = new NSFontPanel { Title = "Fonts" };
 
@@ -50,17 +50,11 @@ namespace AppKit
 
 	public partial class NSColor : NSObject
 	{
-		private readonly string _name;
+		public static NSColor Clear => new NSColor();
 
-		private NSColor(string name) { _name = name; }
+		public static NSColor ControlBackground => new NSColor();
 
-		public static NSColor Clear => new NSColor("clear");
-
-		public static NSColor ControlBackground => new NSColor("controlBackground");
-
-		public static NSColor FromRgb(int red, int green, int blue) => new NSColor($"rgb({red}, {green}, {blue})");
-
-		public override string Description => _name;
+		public static NSColor FromRgb(int red, int green, int blue) => new NSColor();
 	}
 
 	public partial class NSImage : NSObject

@@ -20,9 +20,6 @@ namespace AppKit
 			{
 				"fr" => "french",
 				"en" => "american-english",
-				"de" => "ngerman",
-				"es" => "spanish",
-				"it" => "italian",
 				_ => null,
 			};
 			return file == null ? Array.Empty<string>() : _lists.GetOrAdd(file, f => File.Exists("/usr/share/dict/" + f)
@@ -36,8 +33,7 @@ namespace AppKit
 		private const string VoicePrefix = "com.apple.speech.synthesis.voice.";
 		private static readonly string[][] _voices =
 		{
-			new[] { "thomas", "Thomas", "fr_FR" }, new[] { "amelie", "Amélie", "fr_CA" }, new[] { "daniel", "Daniel", "en_GB" },
-			new[] { "samantha", "Samantha", "en_US" }, new[] { "anna", "Anna", "de_DE" }, new[] { "paulina", "Paulina", "es_MX" }, new[] { "alice", "Alice", "it_IT" },
+			new[] { "thomas", "Thomas", "fr_FR" }, new[] { "amelie", "Amélie", "fr_CA" }, new[] { "daniel", "Daniel", "en_GB" }, new[] { "samantha", "Samantha", "en_US" },
 		};
 		private DateTime _speakingUntil;
 
@@ -48,8 +44,8 @@ namespace AppKit
 		public static NSDictionary AttributesForVoice(string voice)
 		{
 			var v = _voices.FirstOrDefault(x => VoicePrefix + x[0] == voice);
-			return v == null ? new NSDictionary() : NSDictionary.FromObjectsAndKeys(new NSObject[] { new NSString(voice), new NSString(v[1]), new NSString(v[2]) },
-				new NSObject[] { new NSString("VoiceIdentifier"), new NSString("VoiceName"), new NSString("VoiceLanguage") });
+			return v == null ? new NSDictionary() : NSDictionary.FromObjectsAndKeys(new NSObject[] { new NSString(v[1]), new NSString(v[2]) },
+				new NSObject[] { new NSString("VoiceName"), new NSString("VoiceLanguage") });
 		}
 
 		public string Voice { get; set; } = DefaultVoice;

@@ -50,7 +50,7 @@ namespace AppKit
 	{
 		private static readonly Dictionary<string, Type> _elementClasses = new Dictionary<string, Type>
 		{
-			["window"] = typeof(NSWindow), ["panel"] = typeof(NSPanel), ["view"] = typeof(NSView), ["customView"] = typeof(NSView), ["clipView"] = typeof(NSView),
+			["window"] = typeof(NSWindow), ["view"] = typeof(NSView), ["customView"] = typeof(NSView), ["clipView"] = typeof(NSView),
 			["scrollView"] = typeof(NSScrollView), ["textField"] = typeof(NSTextField), ["searchField"] = typeof(NSTextField), ["button"] = typeof(NSButton),
 			["comboBox"] = typeof(NSComboBox), ["slider"] = typeof(NSSlider), ["imageView"] = typeof(NSImageView), ["progressIndicator"] = typeof(NSProgressIndicator),
 			["textView"] = typeof(NSTextView), ["tableView"] = typeof(NSTableView), ["tableColumn"] = typeof(NSTableColumn), ["tabView"] = typeof(NSTabView),
@@ -109,7 +109,7 @@ namespace AppKit
 			else if (key == "cell" && parent is NSControl || key == "headerCell" && parent is NSTableColumn)
 				Apply(element, parent);
 			else if (key == "contentRect" && parent is NSWindow window)
-				window.SetFrame(new CGRect(Number(element, "x"), Number(element, "y"), Number(element, "width"), Number(element, "height")), false);
+				window.SetFrame(new CGRect(Number(element, "x"), Number(element, "y"), Number(element, "width"), Number(element, "height")), false, false);
 			foreach (var child in element.Elements())
 				if (child.Name != "connections" && child.Name != "prototypeCellViews")
 					Create(child, obj ?? parent, element.Name.LocalName);
@@ -191,14 +191,9 @@ namespace AppKit
 				{
 					case ("identifier", NSView x): x.Identifier = value; break;
 					case ("identifier", NSTableColumn x): x.Identifier = value; break;
-					case ("identifier", NSTabViewItem x): x.Identifier = value; break;
-					case ("identifier", NSToolbarItem x): x.Identifier = value; break;
 					case ("title", NSControl x): x.StringValue = value; break;
 					case ("title", NSWindow x): x.Title = value; break;
 					case ("title", NSTableColumn x): x.Title = value; break;
-					case ("title", NSMenuItem x): x.Title = value; break;
-					case ("label", NSToolbarItem x): x.Label = value; break;
-					case ("label", NSTabViewItem x): x.Label = value; break;
 					case ("hidden", NSView x): x.Hidden = yes; break;
 					case ("editable", NSTextField x): x.Editable = yes; break;
 					case ("editable", NSTextView x): x.Editable = yes; break;
@@ -208,7 +203,6 @@ namespace AppKit
 					case ("autovalidates", NSToolbarItem x): x.Autovalidates = yes; break;
 					case ("state", NSButton x): x.State = value == "on" ? NSCellStateValue.On : NSCellStateValue.Off; break;
 					case ("type", NSButton x): x._toggles = value == "check" || value == "radio"; break;
-					case ("image", NSButton x): x.Image = NSImage.ImageNamed(value); break;
 					case ("image", NSImageView x): x.Image = NSImage.ImageNamed(value); break;
 					case ("image", NSToolbarItem x): x.Image = NSImage.ImageNamed(value); break;
 					case ("doubleValue", NSControl x): x.DoubleValue = Number(element, "doubleValue"); break;
@@ -250,8 +244,6 @@ namespace AppKit
 								(control._target, control._action) = (target, selector);
 							else if (obj is NSToolbarItem item)
 								(item._target, item._action) = (target, selector);
-							else if (obj is NSMenuItem menuItem)
-								(menuItem._target, menuItem._action) = (target, selector);
 							Host.Name(selector, obj);
 							break;
 						case ("segue", NSWindowController controller, NSViewController content):

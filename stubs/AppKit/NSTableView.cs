@@ -85,7 +85,7 @@ namespace AppKit
 		/// <summary>
 		/// The cell of the selected row in the first column
 		/// </summary>
-		public override NSCell SelectedCell => new NSCell { StringValue = SelectedRow >= 0 && _columns.Count > 0 ? Text(_cells[SelectedRow][0]) : "" };
+		public NSCell SelectedCell => new NSCell { StringValue = SelectedRow >= 0 && _columns.Count > 0 ? Text(_cells[SelectedRow][0]) : "" };
 
 		internal nint TopRow { get; private set; }
 
@@ -120,7 +120,7 @@ namespace AppKit
 			if (row == SelectedRow || row < -1 || row >= RowCount)
 				return;
 			SelectedRow = row;
-			Delegate?.SelectionDidChange(new NSNotification("NSTableViewSelectionDidChangeNotification", this));
+			Delegate?.SelectionDidChange(new NSNotification(this));
 		}
 
 		internal void DoubleClickRow(nint row)

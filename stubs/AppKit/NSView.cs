@@ -9,48 +9,34 @@ using Foundation;
 
 namespace AppKit
 {
-	public enum NSCellStateValue : long { Mixed = -1, Off = 0, On = 1 }
+	public enum NSCellStateValue : long { Off = 0, On = 1 }
 
-	public enum NSLineBreakMode : ulong { ByWordWrapping, CharWrapping, Clipping, TruncatingHead, TruncatingTail, TruncatingMiddle }
-
-	[Flags]
-	public enum NSEventModifierMask : ulong
-	{
-		ShiftKeyMask = 0x20000,
-		ControlKeyMask = 0x40000,
-		AlternateKeyMask = 0x80000,
-		CommandKeyMask = 0x100000,
-	}
+	public enum NSLineBreakMode : ulong { TruncatingTail = 4 }
 
 	public enum NSKey : ulong
 	{
-		Return = 36, Tab = 48, Space = 49, Delete = 51, Escape = 53, Command = 55, Shift = 56, Option = 58, Control = 59, KeypadEnter = 76,
-		F1 = 122, F2 = 120, F3 = 99, F4 = 118, F5 = 96, F6 = 97, F7 = 98, F8 = 100, F9 = 101, F10 = 109, F11 = 103, F12 = 111,
-		LeftArrow = 123, RightArrow = 124, DownArrow = 125, UpArrow = 126,
+		Return = 36, Tab = 48, Delete = 51, Escape = 53, KeypadEnter = 76, LeftArrow = 123, RightArrow = 124, DownArrow = 125, UpArrow = 126,
 	}
 
 	public partial class NSEvent : NSObject
 	{
-		internal NSEvent(ushort keyCode, string characters, ulong modifiers)
+		private readonly string _characters;
+		private readonly CGEventFlags _modifiers;
+
+		internal NSEvent(ushort keyCode, string characters, CGEventFlags modifiers)
 		{
 			KeyCode = keyCode;
-			Characters = characters;
-			ModifierFlags = (NSEventModifierMask)modifiers;
+			_characters = characters;
+			_modifiers = modifiers;
 		}
 
 		public ushort KeyCode { get; }
 
-		public string Characters { get; }
-
-		public string CharactersIgnoringModifiers => Characters.ToLowerInvariant();
-
-		public NSEventModifierMask ModifierFlags { get; }
-
 		/// <summary>
 		/// The text the key types: none for control and function keys or with Command or Control down
 		/// </summary>
-		internal string Typed => (ModifierFlags & (NSEventModifierMask.CommandKeyMask | NSEventModifierMask.ControlKeyMask)) != 0 ? ""
-			: new string(Characters.Where(c => !char.IsControl(c) && (c < 0xF700 || c > 0xF8FF)).ToArray());
+		internal string Typed => (_modifiers & (CGEventFlags.Command | CGEventFlags.Control)) != 0 ? ""
+			: new string(_characters.Where(c => !char.IsControl(c) && (c < 0xF700 || c > 0xF8FF)).ToArray());
 	}
 
 	public partial class NSView : NSResponder
@@ -65,8 +51,6 @@ namespace AppKit
 		internal static IEnumerable<NSView> All(NSView view) => view == null ? Enumerable.Empty<NSView>() : view._subviews.SelectMany(All).Prepend(view);
 
 		public NSView Superview { get; private set; }
-
-		public NSView[] Subviews => _subviews.ToArray();
 
 		public NSWindow Window => Superview?.Window ?? _window;
 
@@ -124,8 +108,6 @@ namespace AppKit
 		public event EventHandler Activated;
 
 		public NSCell Cell { get; set; } = new NSCell();
-
-		public virtual NSCell SelectedCell => Cell;
 
 		public bool Enabled { get; set; } = true;
 
@@ -227,14 +209,9 @@ namespace AppKit
 	{
 		internal bool _toggles;
 
-		public NSButton() { }
-		public NSButton(IntPtr handle) : base(handle) { }
-
 		public string Title { get => Cell.Title; set => Cell.Title = value; }
 
 		public NSCellStateValue State { get; set; }
-
-		public NSImage Image { get; set; }
 
 		internal override void SendAction()
 		{
@@ -259,7 +236,6 @@ namespace AppKit
 	{
 		private readonly List<NSObject> _items = new List<NSObject>();
 
-		public NSComboBox() { }
 		public NSComboBox(IntPtr handle) : base(handle) { }
 
 		public bool UsesDataSource { get; set; }
@@ -280,11 +256,7 @@ namespace AppKit
 		}
 	}
 
-	public partial class NSSlider : NSControl
-	{
-		public NSSlider() { }
-		public NSSlider(IntPtr handle) : base(handle) { }
-	}
+	public partial class NSSlider : NSControl { }
 
 	public partial class NSImageView : NSControl
 	{
@@ -325,10 +297,6 @@ namespace AppKit
 	{
 		private NSView _view;
 		internal NSTabView _tabView;
-
-		public string Label { get; set; }
-
-		public string Identifier { get; set; }
 
 		public NSView View
 		{
@@ -373,12 +341,6 @@ namespace AppKit
 		internal NSObject _target;
 		internal string _action;
 
-		public event EventHandler Activated;
-
-		public string Identifier { get; set; }
-
-		public string Label { get; set; }
-
 		public NSImage Image { get; set; }
 
 		public bool Enabled { get; set; } = true;
@@ -391,20 +353,11 @@ namespace AppKit
 		internal void Click()
 		{
 			if (Autovalidates)
-				Enabled = Activated != null || Selectors.Find(_target, _action) != null;
-			if (!Enabled)
-				return;
-			Activated?.Invoke(this, EventArgs.Empty);
-			if (_action != null)
+				Enabled = Selectors.Find(_target, _action) != null;
+			if (Enabled)
 				NSApplication.SendAction(_action, _target, this);
 		}
 	}
 
-	public partial class NSMenuItem : NSObject
-	{
-		internal NSObject _target;
-		internal string _action;
-
-		public string Title { get; set; }
-	}
+	public partial class NSMenuItem : NSObject { }
 }

@@ -1,4 +1,4 @@
-// Stands in for AppKit's windows and their controllers (NSWindow, NSPanel, NSWindowController, NSViewController) and NSScreen.
+// Stands in for AppKit's windows and their controllers (NSWindow, NSWindowController, NSViewController) and NSScreen.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,8 +10,6 @@ namespace AppKit
 	public enum NSWindowLevel : long
 	{
 		Normal = 0,
-		Floating = 3,
-		ModalPanel = 8,
 		PopUpMenu = 101,
 	}
 
@@ -20,8 +18,6 @@ namespace AppKit
 		OK = 1,
 		Cancel = 0,
 		Stop = -1000,
-		Abort = -1001,
-		Continue = -1002,
 	}
 
 	public partial class NSWindow : NSResponder
@@ -57,11 +53,7 @@ namespace AppKit
 
 		public bool IsMiniaturized { get; private set; }
 
-		public bool IsKeyWindow => Key == this;
-
 		public NSWindowController WindowController { get; set; }
-
-		public NSView InitialFirstResponder { get; set; }
 
 		public NSResponder FirstResponder { get; private set; }
 
@@ -88,8 +80,6 @@ namespace AppKit
 
 		internal override NSResponder Next => WindowController;
 
-		public void SetFrame(CGRect frameRect, bool display) => Frame = frameRect;
-
 		public void SetFrame(CGRect frameRect, bool display, bool animate) => Frame = frameRect;
 
 		public bool MakeFirstResponder(NSResponder responder)
@@ -108,7 +98,7 @@ namespace AppKit
 			_keyOrder.Remove(this);
 			_keyOrder.Add(this);
 			if (FirstResponder == null)
-				MakeFirstResponder(InitialFirstResponder ?? NSView.All(ContentView).FirstOrDefault(v => v.AcceptsFirstResponder()));
+				MakeFirstResponder(NSView.All(ContentView).FirstOrDefault(v => v.AcceptsFirstResponder()));
 		}
 
 		public void OrderFront(NSObject sender) => Show();
@@ -158,19 +148,12 @@ namespace AppKit
 		}
 	}
 
-	public partial class NSPanel : NSWindow
-	{
-		public NSPanel() { }
-		public NSPanel(IntPtr handle) : base(handle) { }
-	}
-
 	public partial class NSWindowController : NSResponder
 	{
 		private readonly string _windowNibName;
 		private NSWindow _window;
 		private bool _nibLoaded;
 
-		public NSWindowController() { }
 		public NSWindowController(IntPtr handle) : base(handle) { }
 		public NSWindowController(NSCoder coder) : base(coder) { }
 		public NSWindowController(string windowNibName) { _windowNibName = windowNibName; }
@@ -216,7 +199,6 @@ namespace AppKit
 
 		public NSViewController() { }
 		public NSViewController(IntPtr handle) : base(handle) { }
-		public NSViewController(NSCoder coder) : base(coder) { }
 
 		public NSView View
 		{

@@ -7,7 +7,6 @@ namespace AppKit
 	[Flags]
 	public enum NSApplicationActivationOptions : ulong
 	{
-		ActivateAllWindows = 1,
 		ActivateIgnoringOtherApps = 2,
 	}
 
@@ -20,7 +19,6 @@ namespace AppKit
 		}
 
 		public static NSRunningApplication CurrentApplication { get; } = new NSRunningApplication(Host.PhonoWriter, Environment.ProcessId);
-
 
 		public string LocalizedName { get; }
 

@@ -12,7 +12,7 @@ namespace Foundation
 	{
 		private static NSBundle _mainBundle;
 		private NSDictionary _infoDictionary;
-		private readonly Dictionary<string, Dictionary<string, string>> _tables = new Dictionary<string, Dictionary<string, string>>();
+		private Dictionary<string, string> _strings;
 
 		private NSBundle(string path) { BundlePath = path; }
 
@@ -28,13 +28,12 @@ namespace Foundation
 
 		public NSDictionary InfoDictionary => _infoDictionary ??= ReadPlist(Path.Combine(BundlePath, "Contents", "Info.plist"));
 
+		/// <summary>
+		/// The text of Localizable.strings (the only table) for the key, else the value, else the key
+		/// </summary>
 		public NSString GetLocalizedString(string key, string value = null, string table = null)
 		{
-			var name = string.IsNullOrEmpty(table) ? "Localizable" : table;
-			Dictionary<string, string> strings;
-			lock (_tables)
-				if (!_tables.TryGetValue(name, out strings))
-					_tables[name] = strings = ReadStrings(Path.Combine(ResourcePath, name + ".strings"));
+			var strings = _strings ??= ReadStrings(Path.Combine(ResourcePath, "Localizable.strings"));
 			return new NSString(strings.TryGetValue(key, out var s) ? s : string.IsNullOrEmpty(value) ? key : value);
 		}
 

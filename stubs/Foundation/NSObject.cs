@@ -13,18 +13,16 @@ namespace Foundation
 	public sealed class RegisterAttribute : Attribute
 	{
 		public RegisterAttribute(string name) { Name = name; }
-		public RegisterAttribute(string name, bool isWrapper) : this(name) { IsWrapper = isWrapper; }
+		public RegisterAttribute(string name, bool isWrapper) : this(name) { }
 		public string Name { get; }
-		public bool IsWrapper { get; }
 	}
 
 	[AttributeUsage(AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Constructor)]
 	public class ExportAttribute : Attribute
 	{
 		public ExportAttribute(string selector) { Selector = selector; }
-		public ExportAttribute(string selector, ArgumentSemantic semantic) : this(selector) { ArgumentSemantic = semantic; }
+		public ExportAttribute(string selector, ArgumentSemantic semantic) : this(selector) { }
 		public string Selector { get; }
-		public ArgumentSemantic ArgumentSemantic { get; }
 	}
 
 	[AttributeUsage(AttributeTargets.Method)]
@@ -39,8 +37,7 @@ namespace Foundation
 	[AttributeUsage(AttributeTargets.Interface | AttributeTargets.Class)]
 	public sealed class BaseTypeAttribute : Attribute
 	{
-		public BaseTypeAttribute(Type baseType) { BaseType = baseType; }
-		public Type BaseType { get; }
+		public BaseTypeAttribute(Type baseType) { }
 	}
 
 	[Register("NSObject")]
@@ -65,15 +62,10 @@ namespace Foundation
 
 		public override string ToString() => Description;
 
-		public static NSObject FromObject(object value) => value switch
-		{
-			null => null,
-			NSObject o => o,
-			string s => new NSString(s),
-			bool b => new NSNumber(b ? 1 : 0),
-			IConvertible c => new NSNumber(c.ToDouble(null)),
-			_ => throw new ArgumentException("No NSObject for " + value.GetType())
-		};
+		/// <summary>
+		/// A number, from the numbers and booleans the code boxes
+		/// </summary>
+		public static NSObject FromObject(object value) => new NSNumber(Convert.ToDouble(value));
 
 		public virtual void AwakeFromNib() { }
 

@@ -2,8 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
-using System.Linq;
 
 namespace Foundation
 {
@@ -99,23 +97,11 @@ namespace Foundation
 
 	public partial class NSUrl : NSObject
 	{
-		private readonly string _path;
-
-		public NSUrl(string urlString) { AbsoluteString = urlString; }
-
-		public NSUrl(string path, bool isDir)
-		{
-			_path = System.IO.Path.GetFullPath(path);
-			AbsoluteString = new Uri(_path).AbsoluteUri;
-		}
+		public NSUrl(string path, bool isDir) { Path = System.IO.Path.GetFullPath(path); }
 
 		public static NSUrl FromFilename(string path) => new NSUrl(path, false);
 
-		public string AbsoluteString { get; }
-
-		public string Path => _path ?? (Uri.TryCreate(AbsoluteString, UriKind.Absolute, out var uri) ? (uri.IsFile ? uri.LocalPath : uri.AbsolutePath) : AbsoluteString);
-
-		public override string Description => AbsoluteString;
+		public string Path { get; }
 	}
 
 	public struct NSRange
@@ -143,13 +129,7 @@ namespace Foundation
 
 	public partial class NSNotification : NSObject
 	{
-		internal NSNotification(string name, NSObject obj)
-		{
-			Name = name;
-			Object = obj;
-		}
-
-		public string Name { get; }
+		internal NSNotification(NSObject obj) { Object = obj; }
 
 		public NSObject Object { get; }
 	}

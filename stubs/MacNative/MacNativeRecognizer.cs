@@ -12,7 +12,6 @@ using Foundation;
 
 namespace Jalmebex.PhonoWriter.SpeechEngines.MacNative
 {
-	[Register("MacNativeRecognizer", true)]
 	public partial class MacNativeRecognizer : NSObject
 	{
 		private static readonly ConcurrentDictionary<string, (string Word, string Sound)[]> _sounds = new ConcurrentDictionary<string, (string, string)[]>();
@@ -81,7 +80,6 @@ namespace Jalmebex.PhonoWriter.SpeechEngines.MacNative
 		}
 	}
 
-	[Register("MacRecognizerResults", true)]
 	public partial class MacRecognizerResults : NSObject
 	{
 		public string Text { get; set; }

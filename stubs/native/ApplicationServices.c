@@ -14,7 +14,7 @@ typedef struct { Obj head; int down; uint64_t flags; Obj *chars; } Event;
 enum { Success = 0, IllegalArgument = -25201, InvalidElement = -25202, Unsupported = -25205, NoValue = -25212 };
 enum { CharWidth = 8, LineHeight = 16, AreaX = 20, AreaY = 100 };
 
-static Obj systemWide = { ELEMENT, -1, 0 }, application = { ELEMENT, -1, 1 }, textArea = { ELEMENT, -1, 2 }, source = { ELEMENT, -1, 3 };
+static Obj systemWide = { ELEMENT, -1, 0 }, textArea = { ELEMENT, -1, 1 };
 static uint16_t *text;
 static int64_t length, capacity;
 static CFRange selection;
@@ -34,9 +34,12 @@ static Obj *string(const uint16_t *chars, int64_t n)
 	return o;
 }
 
+// AXValue types: 3 CGRect, 4 CFRange.
+static size_t valueSize(int type) { return type == 3 ? sizeof(CGRect) : type == 4 ? sizeof(CFRange) : 0; }
+
 static Obj *value(int type, const void *bytes)
 {
-	size_t size = type == 3 ? sizeof(CGRect) : type == 4 ? sizeof(CFRange) : type == 1 || type == 2 ? 16 : 0;
+	size_t size = valueSize(type);
 	if (!size) return NULL;
 	Obj *o = create(VALUE, type, size);
 	memcpy(o->data, bytes, size);
@@ -93,20 +96,16 @@ static int64_t decode(const unsigned char *s, uint16_t *out, int64_t max)
 	return n;
 }
 
-int AXAPIEnabled(void) { return 1; }
-int AXIsProcessTrusted(void) { return 1; }
 int AXIsProcessTrustedWithOptions(void *options) { return 1; }
 Obj *AXUIElementCreateSystemWide(void) { return &systemWide; }
-Obj *AXUIElementCreateApplication(int pid) { return &application; }
 
 intptr_t AXUIElementCopyAttributeValue(Obj *element, Obj *attribute, Obj **result)
 {
 	*result = NULL;
 	if (!element || element->kind != ELEMENT) return InvalidElement;
-	if (element->count < 2 && is(attribute, "AXFocusedApplication")) *result = &application;
-	else if (element->count < 2 && is(attribute, "AXFocusedUIElement")) *result = &textArea;
-	else if (is(attribute, "AXRole")) *result = ascii(element->count == 2 ? "AXTextArea" : element->count == 1 ? "AXApplication" : "AXSystemWide");
-	else if (element->count != 2) return Unsupported;
+	if (element == &systemWide && is(attribute, "AXFocusedUIElement")) *result = &textArea;
+	else if (is(attribute, "AXRole")) *result = ascii(element == &textArea ? "AXTextArea" : "AXSystemWide");
+	else if (element != &textArea) return Unsupported;
 	else if (!readable && (is(attribute, "AXValue") || is(attribute, "AXSelectedText") || is(attribute, "AXSelectedTextRange"))) return NoValue;
 	else if (is(attribute, "AXValue")) *result = string(text, length);
 	else if (is(attribute, "AXSelectedText")) { clamp(&selection); *result = string(text + selection.location, selection.length); }
@@ -114,9 +113,6 @@ intptr_t AXUIElementCopyAttributeValue(Obj *element, Obj *attribute, Obj **resul
 	else return Unsupported;
 	return Success;
 }
-
-intptr_t AXUIElementCopyAttributeValues(Obj *element, Obj *attribute, int index, int max, Obj **result) { *result = NULL; return Unsupported; }
-intptr_t AXUIElementCopyAttributeNames(Obj *element, Obj **result) { *result = NULL; return Unsupported; }
 
 intptr_t AXUIElementSetAttributeValue(Obj *element, Obj *attribute, Obj *v)
 {
@@ -135,7 +131,7 @@ Obj *AXValueCreate(int type, const void *bytes) { return value(type, bytes); }
 intptr_t AXValueGetValue(Obj *v, int type, void *bytes)
 {
 	if (!v || v->kind != VALUE || v->count != type) return 0;
-	memcpy(bytes, v->data, type == 3 ? sizeof(CGRect) : type == 4 ? sizeof(CFRange) : 16);
+	memcpy(bytes, v->data, valueSize(type));
 	return 1;
 }
 
@@ -155,19 +151,12 @@ intptr_t AXUIElementCopyParameterizedAttributeValue(Obj *element, Obj *attribute
 	return Success;
 }
 
-Obj *CFArrayGetValueAtIndex(Obj *array, int index)
-{
-	return array && array->kind == ARRAY && index >= 0 && index < array->count ? ((Obj **)array->data)[index] : NULL;
-}
-
 void CFRelease(Obj *o)
 {
 	if (!o || o->refs < 0 || --o->refs > 0) return;
 	if (o->kind == EVENT) CFRelease(((Event *)o)->chars);
 	free(o);
 }
-
-Obj *CGEventSourceCreate(int state) { return &source; }
 
 Obj *CGEventCreateKeyboardEvent(Obj *src, uint16_t key, int down)
 {
@@ -212,7 +201,6 @@ void CGEventPost(int tap, Event *e)
 	else if (e->chars && e->chars->count && typed(((uint16_t *)e->chars->data)[0])) replaceSelection(e->chars->data, e->chars->count);
 }
 
-void CGEventPostToPSN(void *psn, Event *e) { CGEventPost(0, e); }
 
 // The host's side: the text area's text, and the switch that makes its text unreadable.
 const uint16_t *AXStandInText(int64_t *n) { *n = length; return text; }

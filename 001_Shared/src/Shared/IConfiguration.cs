@@ -59,6 +59,5 @@ namespace Jalmebex.PhonoWriter.Shared
         float VoiceVolume { get; set; }
 
         void Save();
-        void Verify();
     }
 }

@@ -17,12 +17,11 @@ namespace Jalmebex.PhonoWriter.Shared.Managers
         public Language CurrentLanguage { get; set; }
 
         /// <summary>
-        /// Loads the languages with their words; the current one is the configured dictionary.
+        /// Loads the languages with their words.
         /// </summary>
         public void Initialize()
         {
             Languages = App.Current.DatabaseController.LanguagesController.GetAll();
-            CurrentLanguage = GetLanguage(App.Current.Configuration.Dictionary);
             _log.Info("{0} languages loaded", Languages.Count);
         }
 

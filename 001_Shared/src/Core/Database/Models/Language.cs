@@ -31,13 +31,11 @@ namespace Jalmebex.PhonoWriter.Core.Database.Models
         /// </summary>
         public Word Create(Word word)
         {
-            word.Text = word.Text.ToLowerInvariant();
             Word existing = Words.Find(w => w.Text == word.Text);
             if (existing != null)
             {
                 return existing;
             }
-            word.Language = Id;
             Connection.Insert(word);
             Words.Add(word);
             return word;

@@ -4,7 +4,6 @@ using Jalmebex.PhonoWriter.Shared.Classes;
 using Jalmebex.PhonoWriter.Shared.Windows;
 using System;
 using System.Collections.Generic;
-using System.Text.RegularExpressions;
 
 namespace Jalmebex.PhonoWriter.Mac.Windows
 {
@@ -14,8 +13,6 @@ namespace Jalmebex.PhonoWriter.Mac.Windows
     [Register("MainWindowController")]
     public class MainWindowController : NSWindowController, IMainWindow
     {
-        private static readonly char[] _sentenceEnds = { '.', '!', '?', '\n' };
-
         public event EventHandler<int> KeyDown;
         public event EventHandler<TextFoundArgs> TextFound;
         public event EventHandler<SeparatorFoundArgs> SeparatorFound;
@@ -24,6 +21,8 @@ namespace Jalmebex.PhonoWriter.Mac.Windows
         public MainViewController View => ContentViewController as MainViewController;
 
         private PWTextView Editor => View.Editor;
+
+        private string TextBeforeCaret => Editor.Value.Substring(0, (int)Editor.SelectedRange.Location);
 
         #region Constructors
         public MainWindowController(IntPtr handle)
@@ -96,22 +95,12 @@ namespace Jalmebex.PhonoWriter.Mac.Windows
         /// <summary>
         /// Text of the current sentence up to the caret
         /// </summary>
-        public string GetCurrentSentence()
-        {
-            var text = Editor.Value.Substring(0, (int)Editor.SelectedRange.Location);
-            return text.Substring(text.LastIndexOfAny(_sentenceEnds) + 1).TrimStart();
-        }
+        public string GetCurrentSentence() => Default.CurrentSentence(TextBeforeCaret);
 
         /// <summary>
         /// Word before the one at the caret, in the current sentence
         /// </summary>
-        public string GetPreviousWord()
-        {
-            var sentence = GetCurrentSentence();
-            var words = Regex.Matches(sentence, @"[^\s\p{P}\p{Z}]+");
-            var index = words.Count - (sentence.Length > 0 && !TextUtils.IsInvalidChar(sentence[^1]) ? 2 : 1);
-            return index >= 0 ? words[index].Value : string.Empty;
-        }
+        public string GetPreviousWord() => Default.PreviousWord(TextBeforeCaret);
         #endregion
 
         private void Editor_OnKeyDown(object sender, NSKey key)

@@ -47,16 +47,7 @@ namespace Jalmebex.PhonoWriter.Mac
 
         public override string DoubleClick() => Selection();
 
-        public override string GetPreviousWord()
-        {
-            var sentence = CurrentSentence(TextBeforeCaret());
-            var end = sentence.Length - CurrentWord(sentence).Length;
-
-            while (end > 0 && TextUtils.IsInvalidChar(sentence[end - 1]))
-                end--;
-
-            return CurrentWord(sentence.Substring(0, end));
-        }
+        public override string GetPreviousWord() => PreviousWord(TextBeforeCaret());
 
         /// <summary>
         /// Keeps the typing buffer in step with a key going to the focused element
@@ -134,10 +125,7 @@ namespace Jalmebex.PhonoWriter.Mac
             _typingBuffer.Append(prediction);
         }
 
-        public override string Selection()
-        {
-            return TryRead(FocusedElement, out _, out _) ? AXAPI.GetStringAttribute(FocusedElement, AXAPI.AXAttributes.AXSelectedText) : string.Empty;
-        }
+        public override string Selection() => AXAPI.GetStringAttribute(FocusedElement, AXAPI.AXAttributes.AXSelectedText);
         #endregion
 
         public void ClearTypingBuffer()
@@ -173,6 +161,20 @@ namespace Jalmebex.PhonoWriter.Mac
                 start--;
 
             return text.Substring(start);
+        }
+
+        /// <summary>
+        /// The word before the one that ends the text, in its last sentence
+        /// </summary>
+        public static string PreviousWord(string text)
+        {
+            var sentence = CurrentSentence(text);
+            var end = sentence.Length - CurrentWord(sentence).Length;
+
+            while (end > 0 && TextUtils.IsInvalidChar(sentence[end - 1]))
+                end--;
+
+            return CurrentWord(sentence.Substring(0, end));
         }
 
         private static bool TryRead(IntPtr element, out string text, out int caret)
