@@ -4,6 +4,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Text.RegularExpressions;
@@ -114,7 +115,11 @@ namespace AppKit
 				for (string line; (line = Console.ReadLine()) != null;)
 				{
 					Out("> " + line);
-					try { Type(line); }
+					try
+					{
+						if (!Act(line))
+							Type(line);
+					}
 					catch (ArgumentException e) { Console.Error.WriteLine(e.Message); }
 				}
 				MainLoop.Post(() => NSApplication.SharedApplication.Terminate(null));
@@ -136,6 +141,55 @@ namespace AppKit
 			else if (Frontmost == PhonoWriter && NSWindow.Key?.FirstResponder is NSTextView editor)
 				Out($"{NSWindow.Key.Name}: {editor.Value}");
 		}
+
+		/// <summary>
+		/// Does a line that is one host action token: {click:NAME}, {doubleclick:TABLE:ROW}, {select:NAME:INDEX}, {enter:NAME:TEXT},
+		/// {edit:TABLE:ROW:COLUMN:VALUE}, {answer:N}, {file:PATH}, {font:NAME:SIZE}, {look:NAME}; false for a line to type
+		/// </summary>
+		private static bool Act(string line)
+		{
+			var match = Regex.Match(line, @"^\{(click|doubleclick|select|enter|edit|answer|file|font|look):(.*)\}$");
+			if (!match.Success)
+				return false;
+			var value = match.Groups[2].Value;
+			var last = value.LastIndexOf(':');
+			var (head, tail) = last < 0 ? (value, "") : (value.Substring(0, last), value.Substring(last + 1));
+			int Number(string text) => int.TryParse(text, out var number) ? number : throw new ArgumentException($"Not a number in {line}");
+			switch (match.Groups[1].Value)
+			{
+				case "click": Click(value); break;
+				case "doubleclick": DoubleClick(head, Number(tail)); break;
+				case "select": Select(head, Number(tail)); break;
+				case "enter": var first = value.IndexOf(':'); Enter(first < 0 ? value : value.Substring(0, first), first < 0 ? "" : value.Substring(first + 1)); break;
+				case "edit":
+					var parts = value.Split(':', 4);
+					if (parts.Length < 4)
+						throw new ArgumentException($"Expected {{edit:TABLE:ROW:COLUMN:VALUE}}, not {line}");
+					EndEditing(parts[0], Number(parts[1]), parts[2], parts[3]);
+					break;
+				case "answer": AnswerAlert(Number(value)); break;
+				case "file": ChooseFile(value); break;
+				case "font": ChooseFont(head, double.TryParse(tail, NumberStyles.Float, CultureInfo.InvariantCulture, out var size) ? size : throw new ArgumentException($"Not a size in {line}")); break;
+				case "look": Run(() => Out($"LOOK {value}: {Look(Named<NSObject>(value))}")); break;
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// What the object shows, on one line
+		/// </summary>
+		private static string Look(NSObject obj) => obj switch
+		{
+			NSTableView t => $"selected row {t.SelectedRow}; rows: " + string.Join("; ", t.Rows()),
+			NSTextView t => $"text \"{t.Value.Replace("\n", "\\n")}\", hidden {t.Hidden}",
+			NSImageView i => $"image {i.Image?.Name ?? "none"}, hidden {i.Hidden}",
+			NSButton b => $"title \"{b.Title}\", state {b.State}, enabled {b.Enabled}, hidden {b.Hidden}",
+			NSControl c => $"value \"{c.StringValue}\", enabled {c.Enabled}, hidden {c.Hidden}",
+			NSToolbarItem i => $"image {i.Image?.Name ?? "none"}, enabled {i.Enabled}",
+			NSWindowController c => Look(c.Window),
+			NSWindow w => $"visible {w.IsVisible}, frame {w.Frame.X}, {w.Frame.Y}, {w.Frame.Width}, {w.Frame.Height}",
+			_ => obj.GetType().Name,
+		};
 
 		private static IEnumerable<Action> Steps(string line)
 		{
@@ -257,13 +311,25 @@ namespace AppKit
 		}
 
 		/// <summary>
-		/// The object loaded last under that outlet, identifier, title or action name
+		/// The object loaded last under that outlet, identifier, title or action name, one of a visible window first
 		/// </summary>
 		public static T Find<T>(string name) where T : NSObject
 		{
 			lock (_names)
-				return _names.LastOrDefault(n => n.Name == name && n.Object is T).Object as T;
+				return _names.Where(n => n.Name == name && n.Object is T).OrderBy(n => Visible(n.Object)).LastOrDefault().Object as T;
 		}
+
+		private static bool Visible(NSObject obj) => obj switch
+		{
+			NSView view => view.Window?.IsVisible == true,
+			NSWindow window => window.IsVisible,
+			NSWindowController controller => controller.Window?.IsVisible == true,
+			_ => false,
+		};
+
+		private static T Named<T>(string name) where T : NSObject => Find<T>(name) ?? throw new ArgumentException($"Nothing named {name}");
+
+		private static nint Row(NSTableView table, string name, int row) => row >= 0 && row < table.RowCount ? row : throw new ArgumentException($"No row {row} in {name}");
 
 		public static void Click(string name) => Run(() =>
 		{
@@ -275,7 +341,11 @@ namespace AppKit
 			}
 		});
 
-		public static void DoubleClick(string table, int row) => Run(() => Find<NSTableView>(table).DoubleClickRow(row));
+		public static void DoubleClick(string table, int row) => Run(() =>
+		{
+			var view = Named<NSTableView>(table);
+			view.DoubleClickRow(Row(view, table, row));
+		});
 
 		/// <summary>
 		/// Chooses a combo box item (which sends its action) or selects a table row
@@ -284,8 +354,9 @@ namespace AppKit
 		{
 			switch (Find<NSObject>(name))
 			{
-				case NSComboBox box: box.SelectItem(index); box.SendAction(); break;
-				case NSTableView table: table.SelectRow(index, false); break;
+				case NSComboBox box when index >= 0 && index < box.Count: box.SelectItem(index); box.SendAction(); break;
+				case NSComboBox: throw new ArgumentException($"No item {index} in {name}");
+				case NSTableView table: table.SelectRow(Row(table, name, index), false); break;
 				default: throw new ArgumentException("Nothing to select named " + name);
 			}
 		});
@@ -315,7 +386,8 @@ namespace AppKit
 		/// </summary>
 		public static void EndEditing(string table, int row, string column, string value) => Run(() =>
 		{
-			var cell = (NSTextField)Find<NSTableView>(table).Cell(row, column);
+			var view = Named<NSTableView>(table);
+			var cell = view.Cell((int)Row(view, table, row), column) as NSTextField ?? throw new ArgumentException($"No column {column} in {table}");
 			cell.StringValue = value;
 			cell.EndEditing();
 		});

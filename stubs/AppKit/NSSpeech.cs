@@ -78,7 +78,15 @@ namespace AppKit
 			return true;
 		}
 
-		public void StopSpeaking() => _speakingUntil = DateTime.MinValue;
+		/// <summary>
+		/// Stops the speech; one cut short shows on the host's screen
+		/// </summary>
+		public void StopSpeaking()
+		{
+			if (IsSpeaking)
+				Host.Out("Speech stopped");
+			_speakingUntil = DateTime.MinValue;
+		}
 	}
 
 	public partial class NSSpellChecker : NSObject

@@ -129,7 +129,7 @@ namespace AppKit
 			DoubleClick?.Invoke(this, EventArgs.Empty);
 		}
 
-		internal NSView Cell(int row, string column) => _cells[row][_columns.FindIndex(c => c.Identifier == column)];
+		internal NSView Cell(int row, string column) => _columns.FindIndex(c => c.Identifier == column) is var index and >= 0 ? _cells[row][index] : null;
 
 		internal IEnumerable<string> Rows() => _cells.Select(row => string.Join(" | ", row.Select(Text)));
 
