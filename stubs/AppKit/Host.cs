@@ -160,7 +160,7 @@ namespace AppKit
 				case "click": Click(value); break;
 				case "doubleclick": DoubleClick(head, Number(tail)); break;
 				case "select": Select(head, Number(tail)); break;
-				case "enter": var first = value.IndexOf(':'); Enter(first < 0 ? value : value.Substring(0, first), first < 0 ? "" : value.Substring(first + 1)); break;
+				case "enter": var pair = value.Split(':', 2); Enter(pair[0], pair.Length > 1 ? pair[1] : ""); break;
 				case "edit":
 					var parts = value.Split(':', 4);
 					if (parts.Length < 4)
