@@ -55,7 +55,8 @@ namespace Jalmebex.PhonoWriter.Tests
                 Host.Type("la maison");
                 // The first recognition reads the word list: the predictions may come after the line settled
                 Assert.True(SpinWait.SpinUntil(() => Predictions.Contains("maison"), 10000));
-                Assert.Equal("maison", File.ReadAllText(Path.Combine(Path.GetTempPath(), "maison".GetHashCode() + ".aiff")));
+                // the recording is removed once recognized
+                Assert.False(File.Exists(Path.Combine(Path.GetTempPath(), "maison".GetHashCode() + ".aiff")));
 
                 Host.Type(" m");
                 Assert.Empty(Predictions);

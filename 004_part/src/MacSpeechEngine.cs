@@ -172,6 +172,7 @@ namespace Jalmebex.PhonoWriter.SpeechEngines.Mac
             {
                 if (fileInfo.Length == 0)
                 {
+                    File.Delete(url.Path);
                     return new List<Result>();
                 }
             }
@@ -180,10 +181,12 @@ namespace Jalmebex.PhonoWriter.SpeechEngines.Mac
 
             if (parallelOptions.CancellationToken.IsCancellationRequested)
             {
+                File.Delete(url.Path);
                 return new List<Result>();
             }
 
             List<Result> results = _recognizersManager.GetRecognizer(lang).Process(url, parallelOptions).Take(20).ToList();
+            File.Delete(url.Path);
             return results;
         }
 
