@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using AppKit;
+using CoreGraphics;
 using Jalmebex.PhonoWriter.Core.Database;
 using Jalmebex.PhonoWriter.Mac;
 using Jalmebex.PhonoWriter.Mac.Services.SpyService;
@@ -142,6 +143,10 @@ namespace Jalmebex.PhonoWriter.Tests
 
             Host.Type("bonj");
             Assert.NotEqual(0, PredictionsTable.RowCount);
+            // a function key held down chooses once released
+            var f1 = (NSEvent)Activator.CreateInstance(typeof(NSEvent), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { (ushort)122, "\uf704", default(CGEventFlags) }, null);
+            Host.Run(() => Editor.KeyDown(f1));
+            Assert.Equal("Bonjour bonjour bonj", Editor.Value);
             Host.Type("{Escape}");
             Assert.Equal(0, PredictionsTable.RowCount);
             Assert.Equal("Bonjour bonjour bonj", Editor.Value);

@@ -59,7 +59,7 @@ namespace Jalmebex.PhonoWriter.Tests
         [Fact]
         public void FuzzyKey_JoinsMisspellingsAndKeepsOtherSoundsApart()
         {
-            var french = new[] { ("phonétique", "fonétik"), ("maison", "mézon"), ("bonjour", "bonjoure"), ("beaucoup", "bocou"), ("manger", "mangé"), ("chat", "cha"), ("garçon", "garson"), ("photo", "foto") };
+            var french = new[] { ("phonétique", "fonétik"), ("maison", "mézon"), ("bonjour", "bonjoure"), ("beaucoup", "bocou"), ("manger", "mangé"), ("chat", "cha"), ("garçon", "garson"), ("photo", "foto"), ("guerre", "gaire") };
             foreach (var (word, misspelling) in french)
             {
                 Assert.Equal(Fuzzy.Current(word, LanguagesEnum.French), Fuzzy.Current(misspelling, LanguagesEnum.French));

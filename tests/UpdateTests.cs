@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using AppKit;
 using Jalmebex.PhonoWriter.Shared.Resources;
 using Xunit;
@@ -60,6 +64,35 @@ namespace Jalmebex.PhonoWriter.Tests
                 Stop(server);
             }
             Assert.Contains("Alert: No update available.", Screen(() => Host.Type("{menu:update:}")));
+
+            // an installer that takes longer to come than the version check may take
+            using var slow = new HttpListener();
+            var port = ConfigurationTests.FreePort();
+            slow.Prefixes.Add($"http://127.0.0.1:{port}/");
+            slow.Start();
+            _ = Task.Run(async () =>
+            {
+                while (await slow.GetContextAsync() is var context)
+                {
+                    var path = context.Request.Url.AbsolutePath;
+                    await Task.Delay(path == "/installer" ? 11000 : 0);
+                    context.Response.Close(Encoding.UTF8.GetBytes(path == "/version" ? "2.5.0" : "slow installer"), false);
+                }
+            });
+            var installer = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "Downloads/PhonoWriter-2.5.0.pkg");
+            Environment.SetEnvironmentVariable("PHONOWRITER_UPDATE_URL", "http://127.0.0.1:" + port);
+            try
+            {
+                Host.AnswerAlert(0);
+                Host.Type("{menu:update:}");
+                for (var watch = Stopwatch.StartNew(); !File.Exists(installer) && watch.ElapsedMilliseconds < 30000;)
+                    Thread.Sleep(100);
+                Assert.Equal("slow installer", File.ReadAllText(installer));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PHONOWRITER_UPDATE_URL", null);
+            }
         }
 
         [Fact]

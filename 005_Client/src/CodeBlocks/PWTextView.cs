@@ -19,6 +19,13 @@ namespace Jalmebex.PhonoWriter.Mac
         /// <param name="key">The keycode of the current pressed key</param>
         public event EventHandler<NSKey> OnKeyDown;
 
+        /// <summary>
+        /// Keyup event that calls a callback when a key is released
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="key">The keycode of the released key</param>
+        public event EventHandler<NSKey> OnKeyUp;
+
         public PWTextView(IntPtr handle) : base(handle)
 		{
             AllowsUndo = true;
@@ -67,6 +74,13 @@ namespace Jalmebex.PhonoWriter.Mac
             }
 
             base.KeyDown(theEvent);
+        }
+
+        public override void KeyUp(NSEvent theEvent)
+        {
+            OnKeyUp?.Invoke(this, (NSKey)((int)theEvent.KeyCode));
+
+            base.KeyUp(theEvent);
         }
 
         /// <summary>

@@ -65,7 +65,7 @@ namespace Jalmebex.PhonoWriter.Core.Services
 
         public async Task<bool> CheckForNewerVersion()
         {
-            string answer = await GetAsync("version", (client, url) => client.GetStringAsync(url));
+            string answer = await GetAsync("version", (client, url) => client.GetStringAsync(url), TimeSpan.FromSeconds(10));
             OnlineVersion = new Version(answer.Trim());
             _log.Info("Online version {0}, current {1}", OnlineVersion, _currentVersion);
             return OnlineVersion > _currentVersion;
@@ -76,7 +76,7 @@ namespace Jalmebex.PhonoWriter.Core.Services
         /// </summary>
         public string Download()
         {
-            byte[] installer = GetAsync("installer", (client, url) => client.GetByteArrayAsync(url)).GetAwaiter().GetResult();
+            byte[] installer = GetAsync("installer", (client, url) => client.GetByteArrayAsync(url), System.Threading.Timeout.InfiniteTimeSpan).GetAwaiter().GetResult();
             string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads");
             string path = Path.Combine(folder, $"PhonoWriter-{OnlineVersion}.pkg");
             Directory.CreateDirectory(folder);
@@ -85,7 +85,7 @@ namespace Jalmebex.PhonoWriter.Core.Services
             return path;
         }
 
-        private static async Task<T> GetAsync<T>(string resource, Func<HttpClient, string, Task<T>> get)
+        private static async Task<T> GetAsync<T>(string resource, Func<HttpClient, string, Task<T>> get, TimeSpan timeout)
         {
             string url = Environment.GetEnvironmentVariable("PHONOWRITER_UPDATE_URL");
             if (string.IsNullOrEmpty(url))
@@ -95,7 +95,7 @@ namespace Jalmebex.PhonoWriter.Core.Services
 
             try
             {
-                using var client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+                using var client = new HttpClient { Timeout = timeout };
                 return await get(client, url.TrimEnd('/') + "/" + resource).ConfigureAwait(false);
             }
             catch (Exception e) when (e is HttpRequestException or TaskCanceledException)

@@ -400,7 +400,7 @@ namespace Jalmebex.PhonoWriter.Shared
             Configuration.ConfigurationChanged += Configuration_Changed;
 
             MainWindow.KeyDown += ITextProvider_KeyDown;
-            MainWindow.KeyDown += ITextProvider_KeyUp;
+            MainWindow.KeyUp += ITextProvider_KeyUp;
 
             PredictionsWindow.PredictionSelected += PredictionsWindow_PredictionSelected;
             PredictionsWindow.SelectionDidChange += PredictionsWindow_SelectionChanged;

@@ -1,6 +1,7 @@
 using Jalmebex.PhonoWriter.Core.Services.Log;
 using Jalmebex.PhonoWriter.Shared.Predictions;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
@@ -18,7 +19,8 @@ public class ServerService
     private Serializer _requestSerializer;
     private Serializer _responseSerializer;
     private PredictionsService _predictionsService;
-    private Dictionary<int, int> _requestsByClient;
+    private ConcurrentDictionary<int, int> _requestsByClient;
+    private readonly object _statisticsLock = new object();
     public int MaxIncompleteRequests;
     public int MinTimeBetweenRequests;
 
@@ -42,7 +44,7 @@ public class ServerService
         _predictionsService = predictionService;
 
         // Request management
-        _requestsByClient = new Dictionary<int, int>();
+        _requestsByClient = new ConcurrentDictionary<int, int>();
     }
 
     long mean;
@@ -53,7 +55,6 @@ public class ServerService
     {
         var thread = Thread.CurrentThread;
         int id = thread.ManagedThreadId;
-        var sw = new System.Diagnostics.Stopwatch();
 
         // Get socket
         var client = (TcpClient)obj;
@@ -70,7 +71,14 @@ public class ServerService
             int requestGlobalId = 0;
 
             // Reads the message: each messages must be a line of JSON
-            data = reader.ReadLine(); // blocking
+            try
+            {
+                data = reader.ReadLine(); // blocking
+            }
+            catch (IOException)
+            {
+                data = null; // broken connection
+            }
 
             if (data == null)
             {
@@ -79,40 +87,57 @@ public class ServerService
 
             if (_requestsByClient[id] <= MaxIncompleteRequests)
             {
-                _requestsByClient[id]++;
-                requestGlobalId = _requestsByClient[id];
+                requestGlobalId = _requestsByClient.AddOrUpdate(id, 1, (key, count) => count + 1);
 
                 _log.Info("Client #{0} sent : '{1}' ({2}/{3})", id, data, requestGlobalId, _requestsByClient[id]);
 
                 Task.Run(() =>
                 {
-                    if (MinTimeBetweenRequests >= 20)
+                    try
                     {
-                        Thread.Sleep(MinTimeBetweenRequests);
+                        if (MinTimeBetweenRequests >= 20)
+                        {
+                            Thread.Sleep(MinTimeBetweenRequests);
 
+                        }
+                        if (requestGlobalId != _requestsByClient[id])
+                        {
+                            // Request already outdated
+                            return;
+                        }
+                        var request = (PredictionsRequest)_requestSerializer.Deserialize(data);
+                        var sw = System.Diagnostics.Stopwatch.StartNew();
+                        var response = _predictionsService.Request(id, request);
+                        sw.Stop();
+                        lock (_statisticsLock)
+                        {
+                            mean = (mean * (preds - 1) + sw.ElapsedMilliseconds) / preds;
+                            preds++;
+                            Console.WriteLine($"Prediction time : {sw.ElapsedMilliseconds}ms (mean : {mean}ms)");
+                        }
+                        _log.Info("{0} predictions found for client #{1} (asked for '{2}')", response.Predictions.Count, id, request.Text);
+                        var answerJson = _responseSerializer.Serialize(response);
+
+                        lock (_streamWriter)
+                        {
+                            _streamWriter.WriteLine(answerJson);
+                            _streamWriter.Flush();
+                        }
                     }
-                    if (requestGlobalId != _requestsByClient[id])
+                    catch (Exception e)
                     {
-                        // Request already outdated
-                        return;
+                        _log.Info("Request of client #{0} failed: {1}", id, e.Message);
                     }
-                    var request = (PredictionsRequest)_requestSerializer.Deserialize(data);
-                    sw.Restart();
-                    var response = _predictionsService.Request(id, request);
-                    sw.Stop();
-                    mean = (mean * (preds - 1) + sw.ElapsedMilliseconds) / preds;
-                    preds++;
-                    Console.WriteLine($"Prediction time : {sw.ElapsedMilliseconds}ms (mean : {mean}ms)");
-                    _log.Info("{0} predictions found for client #{1} (asked for '{2}')", response.Predictions.Count, id, request.Text);
-                    var answerJson = _responseSerializer.Serialize(response);
 
-                    _streamWriter.WriteLine(answerJson);
-                    _streamWriter.Flush();
-
-                    _requestsByClient[id] = 0;
+                    // Done, unless a newer request came meanwhile
+                    _requestsByClient.TryUpdate(id, 0, requestGlobalId);
                 });
             }
         }
+
+        // Unsubscribe client
+        _requestsByClient.TryRemove(id, out _);
+        client.Close();
     }
 
 
@@ -122,7 +147,15 @@ public class ServerService
 
         while (_running)
         {
-            var client = _server.AcceptTcpClient(); // blocking !!!
+            TcpClient client;
+            try
+            {
+                client = _server.AcceptTcpClient(); // blocking !!!
+            }
+            catch (SocketException) when (!_running)
+            {
+                break; // stopped while waiting
+            }
 
             var clientThread = new Thread(new ParameterizedThreadStart(HandleClient));
             clientThread.Start(client); 

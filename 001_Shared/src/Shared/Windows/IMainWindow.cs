@@ -9,5 +9,6 @@ namespace Jalmebex.PhonoWriter.Shared.Windows
     public interface IMainWindow : IWindow, ITextProvider
     {
         event EventHandler<int> KeyDown;
+        event EventHandler<int> KeyUp;
     }
 }

@@ -14,7 +14,7 @@ namespace Jalmebex.PhonoWriter.Shared.Predictions.Algorithms.Fuzzy
         private static readonly string[,] FrenchRules =
         {
             { "ph", "f" }, { "qu", "k" }, { "q", "k" }, { "[cs]h", "X" }, { "c(?=[eiy])", "s" }, { "c", "k" },
-            { "gu(?=[eiy])", "g" }, { "g(?=[eiy])", "j" }, { "gn", "ni" }, { "([aeiouy])s(?=[aeiouy])", "$1z" },
+            { "g(?=[eiy])", "j" }, { "gu(?=[eiy])", "g" }, { "gn", "ni" }, { "([aeiouy])s(?=[aeiouy])", "$1z" },
             { "e?au", "o" }, { "oi", "wa" }, { "ou", "U" }, { "[ae]?[iy][nm](?![aeiouy])", "I" }, { "u[nm](?![aeiouy])", "I" },
             { "[ae][nm](?![aeiouy])", "A" }, { "o[nm](?![aeiouy])", "O" }, { "[ae]i", "e" }, { "h", "" }, { "y", "i" },
             { "(?<=.)e[rz]$", "e" }, { "(?<=.)[sxtdzp]+$", "" }, { "(?<=.)e$", "" }

@@ -14,6 +14,7 @@ namespace Jalmebex.PhonoWriter.Mac.Windows
     public class MainWindowController : NSWindowController, IMainWindow
     {
         public event EventHandler<int> KeyDown;
+        public event EventHandler<int> KeyUp;
         public event EventHandler<TextFoundArgs> TextFound;
         public event EventHandler<SeparatorFoundArgs> SeparatorFound;
         public event EventHandler PunctuationFound;
@@ -35,6 +36,7 @@ namespace Jalmebex.PhonoWriter.Mac.Windows
         {
             base.WindowDidLoad();
             Editor.OnKeyDown += Editor_OnKeyDown;
+            Editor.OnKeyUp += Editor_OnKeyUp;
             Editor.TextDidChange += Editor_TextDidChange;
         }
 
@@ -106,6 +108,11 @@ namespace Jalmebex.PhonoWriter.Mac.Windows
         private void Editor_OnKeyDown(object sender, NSKey key)
         {
             KeyDown?.Invoke(this, (int)key);
+        }
+
+        private void Editor_OnKeyUp(object sender, NSKey key)
+        {
+            KeyUp?.Invoke(this, (int)key);
         }
 
         private void Editor_TextDidChange(object sender, EventArgs e)
