@@ -85,6 +85,23 @@ namespace AppKit
 			}
 		}
 
+		/// <summary>
+		/// What macOS does to the event taps when a callback takes too long: disables them and tells their callbacks
+		/// </summary>
+		public static void TimeOutTaps()
+		{
+			CFMachPort[] taps;
+
+			lock (CFMachPort.Taps)
+				taps = CFMachPort.Taps.ToArray();
+
+			foreach (var tap in taps)
+			{
+				tap.Enabled = false;
+				tap.Callback(IntPtr.Zero, CGEventType.TapDisabledByTimeout, IntPtr.Zero, tap.UserInfo);
+			}
+		}
+
 		private static IntPtr KeyEvent(ushort key, string characters, bool keyDown, CGEventFlags flags)
 		{
 			var eventRef = CGEventCreateKeyboardEvent(IntPtr.Zero, key, keyDown);

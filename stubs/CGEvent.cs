@@ -9,6 +9,8 @@ namespace CoreGraphics
 		KeyDown = 10,
 		KeyUp = 11,
 		FlagsChanged = 12,
+		TapDisabledByTimeout = 0xFFFFFFFE,
+		TapDisabledByUserInput = 0xFFFFFFFF,
 	}
 
 	[Flags]

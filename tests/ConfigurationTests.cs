@@ -29,10 +29,11 @@ namespace Jalmebex.PhonoWriter.Tests
             return port;
         }
 
-        private static void Configure(int number, int dictionary, NSFont font)
+        private static void Configure(int number, int length, int dictionary, NSFont font)
         {
             Host.Type("{menu:showConfiguration:}");
             Host.Enter("ClassicalNumberComboBox", number.ToString());
+            Host.Enter("ClassicalLengthComboBox", length.ToString());
             Host.Select("DictionaryComboBox", dictionary);
             Host.Click("EnabledEditorButton");
             Host.Click("PredictionsFontButton_Clicked:");
@@ -44,7 +45,7 @@ namespace Jalmebex.PhonoWriter.Tests
         public void J10_ClosingTheWindowSavesAndAppliesTheSettings()
         {
             var configuration = App.Configuration;
-            var (number, font) = (configuration.ClassicPredictionsNumber, App.PredictionsViewController.PredictionsFont);
+            var (number, length, font) = (configuration.ClassicPredictionsNumber, configuration.ClassicPredictionsMinCharNumber, App.PredictionsViewController.PredictionsFont);
             Host.Type("{menu:showConfiguration:}");
             Assert.True(App.SpyService.IsPaused);
             Assert.Equal(number, Host.Find<NSComboBox>("ClassicalNumberComboBox").IntValue);
@@ -53,17 +54,18 @@ namespace Jalmebex.PhonoWriter.Tests
 
             try
             {
-                Configure(1, 1, NSFont.FromFontName("Courier", 20));
+                Configure(1, 3, 1, NSFont.FromFontName("Courier", 20));
                 Assert.False(App.SpyService.IsPaused || App.MainWindowController.Window.IsVisible);
                 Assert.Equal("Courier 20", App.PredictionsViewController.PredictionsFont.Description);
                 Assert.EndsWith("(en)", configuration.VoiceName);
                 Assert.Contains("<ClassicPredictionsNumber>1</ClassicPredictionsNumber>", Saved);
+                Assert.Contains("<ClassicPredictionsMinCharNumber>3</ClassicPredictionsMinCharNumber>", Saved);
                 Host.Type("hel");
                 Assert.Equal(new[] { "Hello", "Help", "Hell" }, Predictions);
             }
             finally
             {
-                Configure(number, 0, font);
+                Configure(number, length, 0, font);
             }
             Assert.True(App.MainWindowController.Window.IsVisible);
         }
@@ -92,6 +94,8 @@ namespace Jalmebex.PhonoWriter.Tests
 
                 Assert.Contains($"<string>{url}</string>", Saved);
                 Host.Type("{menu:showConfiguration:}");
+                Host.Click("RemoveProviderButton_Clicked:"); // no row selected: nothing removed
+                Assert.True(providers.Providers.ContainsKey(url));
                 Host.Select("ProvidersTableView", 0);
                 Host.Click("RemoveProviderButton_Clicked:");
                 Host.Type("{close}");

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using AppKit;
+using CoreGraphics;
 using Jalmebex.PhonoWriter.Mac;
 using Jalmebex.PhonoWriter.Shared.Predictions;
 using Jalmebex.PhonoWriter.Shared.Predictions.Providers;
@@ -39,6 +40,8 @@ namespace Jalmebex.PhonoWriter.Tests
             Assert.Contains("bonjour", Predictions);
             Assert.False(App.SpyService.IsUsingBufferFallBack());
 
+            // a tap the system disabled after a slow callback is enabled again
+            Host.Run(Host.TimeOutTaps);
             Host.Type(". Bonj");
             Assert.Contains("Bonjour", Predictions);
             Assert.All(Predictions, p => Assert.True(char.IsUpper(p[0])));
@@ -103,7 +106,7 @@ namespace Jalmebex.PhonoWriter.Tests
         [Fact]
         public void J9_FollowCaretMovesThePredictionsWindowBesideTheCaretOnScreen()
         {
-            var window = App.PredictionsWindowController.Window;
+            var (window, screens) = (App.PredictionsWindowController.Window, NSScreen.Screens);
             App.Configuration.FollowCaret = true;
             try
             {
@@ -113,10 +116,16 @@ namespace Jalmebex.PhonoWriter.Tests
 
                 Host.Type(new string('x', 200) + " bonj");
                 Assert.Equal(1440 - window.Frame.Width, window.Frame.X);
+
+                // on a second screen at the right of the first one, beside the 218th character
+                NSScreen.Screens = new[] { screens[0], new NSScreen { Frame = new CGRect(1440, 0, 1920, 1080) } };
+                Host.Type(" bonj");
+                Assert.Equal(20 + 8 * 217 - 10, window.Frame.X);
             }
             finally
             {
                 App.Configuration.FollowCaret = false;
+                NSScreen.Screens = screens;
             }
         }
 

@@ -222,8 +222,8 @@ namespace AppKit
 
 	public partial class NSScreen : NSObject
 	{
-		public static NSScreen[] Screens { get; } = { new NSScreen() };
+		public static NSScreen[] Screens { get; set; } = { new NSScreen() };
 
-		public CGRect Frame => new CGRect(0, 0, 1440, 900);
+		public CGRect Frame { get; set; } = new CGRect(0, 0, 1440, 900);
 	}
 }

@@ -63,6 +63,8 @@ namespace Foundation
 	public partial class NSArray : NSObject
 	{
 		internal readonly List<NSObject> _contents = new List<NSObject>();
+
+		public T GetItem<T>(nuint index) where T : NSObject => (T)_contents[(int)index];
 	}
 
 	public partial class NSMutableArray : NSArray

@@ -37,7 +37,8 @@ namespace Jalmebex.PhonoWriter.Mac
 
 		public override nint IndexOfItem(NSComboBox comboBox, string value)
 		{
-			int.TryParse(value, out int ivalue);
+			if (!int.TryParse(value, out int ivalue))
+				return -1;
 			return items.FindIndex(i => i == ivalue);
 		}
 

@@ -344,7 +344,7 @@ namespace Jalmebex.PhonoWriter.Mac
 
 			PhoneticLengthComboBox.UsesDataSource = true;
 			PhoneticLengthComboBox.DataSource = new RangeComboBoxDataSource(new List<int>() { 2, 3, 4, 5, 6, 7, 8, 9, 10, 20, 50 });
-			PhoneticLengthComboBox.SelectItem(10);
+			PhoneticLengthComboBox.IntValue = Configuration.PhoneticMinCharNumber;
 			NextWordPredictionButton.State = Configuration.NextWordPredictionActivated ? NSCellStateValue.On : NSCellStateValue.Off;
 
 			NextWordPredictionComboBox.UsesDataSource = true;
@@ -382,6 +382,7 @@ namespace Jalmebex.PhonoWriter.Mac
 		{
 			Configuration.ClassicPredictionActivated = ClassicalPredictionButton.State == NSCellStateValue.On;
 			Configuration.ClassicPredictionsNumber = ClassicalNumberComboBox.IntValue;
+			Configuration.ClassicPredictionsMinCharNumber = ClassicalLengthComboBox.IntValue;
 			Configuration.DefinitionsFont = App.PredictionsViewController.DefinitionsFont.FontName;
 			Configuration.DefinitionsFontSize = (int)App.PredictionsViewController.DefinitionsFont.PointSize;
 			Configuration.Dictionary = (int)(DictionaryComboBox.SelectedIndex + 1);
@@ -392,6 +393,7 @@ namespace Jalmebex.PhonoWriter.Mac
 			Configuration.Language = (int)(LanguagesComboBox.SelectedIndex + 1);
 			Configuration.PhoneticPredictionActivated = PhoneticPredictionButton.State == NSCellStateValue.On;
 			Configuration.PhoneticPredictionNumber = PhoneticNumberComboBox.IntValue;
+			Configuration.PhoneticMinCharNumber = PhoneticLengthComboBox.IntValue;
 			Configuration.PictographicPrediction = PictographicPredictionButton.State == NSCellStateValue.On;
 			Configuration.PictographicHidePictureless = PictographicPredictionHidePicturelessButton.State == NSCellStateValue.On;
 			Configuration.PredictionsFont = App.PredictionsViewController.PredictionsFont.FontName;
@@ -471,7 +473,7 @@ namespace Jalmebex.PhonoWriter.Mac
 			DidChangeValue("providerModelArray");
 		}
 
-		[Export("removeObjectFromProvidernModelArrayAtIndex:")]
+		[Export("removeObjectFromProviderModelArrayAtIndex:")]
 		public void RemoveProvider(nint index)
 		{
 			WillChangeValue("providerModelArray");

@@ -61,7 +61,10 @@ namespace Jalmebex.PhonoWriter.Mac
 
         partial void RemoveProviderButton_Clicked(NSObject sender)
         {
-            string url = ProvidersTableView.SelectedCell.StringValue;
+            if (ProvidersTableView.SelectedRow < 0)
+                return;
+
+            string url = Providers.GetItem<ProviderModel>((nuint)ProvidersTableView.SelectedRow).Url;
             RemoveProvider(ProvidersTableView.SelectedRow);
             App.PredictionsProvidersManager.RemoveProvider(url);
             Configuration.Providers.Remove(url);

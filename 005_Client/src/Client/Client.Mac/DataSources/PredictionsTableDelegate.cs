@@ -43,7 +43,7 @@ namespace Jalmebex.PhonoWriter.Mac
             {
                 shortcut = string.Format("F{0}  ", row + 1);
             }
-            view.Cell.Font = NSFont.SystemFontOfSize(Font.PointSize);
+            view.Cell.Font = Font;
             if (DataSource.Predictions.Count > 0)
             {
                 view.StringValue = shortcut + DataSource.Predictions[(int)row];

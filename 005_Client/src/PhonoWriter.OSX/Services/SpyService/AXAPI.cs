@@ -27,7 +27,7 @@ public static class AXAPI
         public static readonly CFString AXRoleDescription = (CFString)"AXRoleDescription";
         public static readonly CFString AXSelectedText = (CFString)"AXSelectedText";
         public static readonly CFString AXSelectedTextRange = (CFString)"AXSelectedTextRange";
-        public static readonly CFString AXSubRole = (CFString)"AXSubRole";
+        public static readonly CFString AXSubRole = (CFString)"AXSubrole";
         public static readonly CFString AXTitle = (CFString)"AXTitle";
         public static readonly CFString AXValue = (CFString)"AXValue";
         public static readonly CFString AXSelectedChildren = (CFString)"AXSelectedChildren";
@@ -122,6 +122,15 @@ public static class AXAPI
     
     [DllImport(CoreGraphics, EntryPoint = "CFRelease")]
     public static extern void CFRelease(IntPtr cf);
+
+    /// <summary>
+    /// Releases a CF object got from a Create or Copy function, if there is one
+    /// </summary>
+    public static void Release(IntPtr cf)
+    {
+        if (cf != IntPtr.Zero)
+            CFRelease(cf);
+    }
     
     public static List<string> AcceptedElementTypes = new List<string>();
     public static Log _log;
@@ -157,6 +166,10 @@ public static class AXAPI
         catch (Exception)
         {
         }
+        finally
+        {
+            Release(element);
+        }
     }
     
     
@@ -190,11 +203,13 @@ public static class AXAPI
                 if (rawChildren.Length > 0 && recursing > 1 && !_targetAttribut_found)
                     GetUIElementChildren(actualCurrentUIElement, recursing - 1);
                 
-                CFRelease(actualCurrentUIElement);
+                Release(outValuePtr);
 
                 index++;
             }
         }
+
+        Release(pointer);
     }
 
 
@@ -210,7 +225,8 @@ public static class AXAPI
 
     public static bool GetBoolAttribute(IntPtr axUIElementPtr, string attributeName)
     {
-        var value = NSValue.ValueFromPointer(GetAttributePtr(axUIElementPtr, attributeName));
+        var pointer = GetAttributePtr(axUIElementPtr, attributeName);
+        var value = NSValue.ValueFromPointer(pointer);
 
         if (value is null)
             return false;
@@ -226,6 +242,7 @@ public static class AXAPI
             // ignore
         }
 
+        Release(pointer);
         return retVal;
     }
 
@@ -235,7 +252,7 @@ public static class AXAPI
         var retVal = new CGRect(0, 0, 0, 0);
 
         AXValueGetValue(framePtr, AXValueTypes.CGRectType, ref retVal);
-        AXValueCreate(AXValueTypes.CGRectType, ref retVal);
+        Release(framePtr);
 
         return retVal;
     }
@@ -246,19 +263,21 @@ public static class AXAPI
         var retVal = new CFRange();
 
         AXValueGetValue(rangePtr, AXValueTypes.CFRangeType, ref retVal);
-        AXValueCreate(AXValueTypes.CFRangeType, ref retVal);
+        Release(rangePtr);
 
         return retVal;
     }
 
     public static string GetStringAttribute(IntPtr axUIElementPtr, string attributeName)
     {
-        var value = NSValue.ValueFromPointer(GetAttributePtr(axUIElementPtr, attributeName));
+        var pointer = GetAttributePtr(axUIElementPtr, attributeName);
+        var value = NSValue.ValueFromPointer(pointer);
 
         if (value is null || value.NonretainedObjectValue is null)
             return string.Empty;
 
         var retVal = value.NonretainedObjectValue.Description;
+        Release(pointer);
 
         return retVal;
     }
@@ -301,8 +320,9 @@ public static class AXAPI
             var outValuePtr = IntPtr.Zero;
 
             AXValueGetValue(rangePtr, AXValueTypes.CFRangeType, ref range);
+            Release(rangePtr);
 
-            if (range.Length <= 0 && range.Location > 1)
+            if (range.Length <= 0 && range.Location > 0)
             {
                 var newRange = new CFRange(range.Location - 1, 1);
                 outValuePtr = AXValueCreate(AXValueTypes.CFRangeType, ref newRange);
@@ -317,10 +337,12 @@ public static class AXAPI
                 AXUIElementCopyParameterizedAttributeValue(axUIElementPtr,
                     (IntPtr)(new CFString("AXBoundsForRange")).Handle,
                     outValuePtr, ref boundsValuePtr);
+            Release(outValuePtr);
 
             if (result.ToInt32() == 0)
             {
                 AXValueGetValue(boundsValuePtr, AXValueTypes.CGRectType, ref retVal);
+                Release(boundsValuePtr);
 
                 if (retVal.Height == 0)
                     retVal = CGRect.Empty;

@@ -43,8 +43,13 @@ public class SpyService : Shared.Services.SpyService.SpyService
 
         _tap = CGEvent.CreateTap(CGEventTapLocation.Session, CGEventTapPlacement.HeadInsert, CGEventTapOptions.Default,
             CGEventMask.KeyDown | CGEventMask.KeyUp | CGEventMask.FlagsChanged, _tapCallback, IntPtr.Zero);
-        CFRunLoop.Main.AddSource(_tap.CreateRunLoopSource(), CFRunLoop.ModeCommon);
-        CGEvent.TapEnable(_tap);
+
+        // No tap without accessibility access
+        if (_tap != null)
+        {
+            CFRunLoop.Main.AddSource(_tap.CreateRunLoopSource(), CFRunLoop.ModeCommon);
+            CGEvent.TapEnable(_tap);
+        }
 
         _activationObserver = NSWorkspace.Notifications.ObserveDidActivateApplication((sender, e) => ApplicationActivated(e.Application));
         ApplicationActivated(NSWorkspace.SharedWorkspace.FrontmostApplication);
@@ -89,7 +94,9 @@ public class SpyService : Shared.Services.SpyService.SpyService
     {
         DispatchToMain(() =>
         {
-            var bounds = AXAPI.TryGetCaretPosition(_process.FocusedElement);
+            var element = _process.FocusedElement;
+            var bounds = AXAPI.TryGetCaretPosition(element);
+            AXAPI.Release(element);
 
             if (bounds.Height > 0)
                 OnCaretPositionFound(new SimpleRectArg { X = (float)bounds.X, Y = (float)bounds.Y, Width = (float)bounds.Width, Height = (float)bounds.Height });
@@ -135,6 +142,13 @@ public class SpyService : Shared.Services.SpyService.SpyService
     /// </summary>
     private IntPtr TapCallback(IntPtr proxy, CGEventType type, IntPtr eventRef, IntPtr userInfo)
     {
+        // The system disables a tap whose callback took too long, or on user input: it must be enabled again
+        if (type == CGEventType.TapDisabledByTimeout || type == CGEventType.TapDisabledByUserInput)
+        {
+            CGEvent.TapEnable(_tap);
+            return eventRef;
+        }
+
         var flags = Default.CGEventGetFlags(eventRef);
         var key = (int)AXAPI.CGEventGetIntegerValueField(eventRef, 9);
 

@@ -198,9 +198,9 @@ namespace Jalmebex.PhonoWriter.Mac
 
                 var predictionsWindowSize = this.PredictionsWindowController.Window.Frame.Size;
                 double newLeft = e.X - 10; //10 pix left of caret X
-                if ((newLeft + predictionsWindowSize.Width) > primary.Width) //prediction window
+                if ((newLeft + predictionsWindowSize.Width) > primary.X + primary.Width) //prediction window
                 {
-                    newLeft = primary.Width - predictionsWindowSize.Width;
+                    newLeft = primary.X + primary.Width - predictionsWindowSize.Width;
                 }
 
                 double newTop = primary.Height - e.Y - predictionsWindowSize.Height - 40;
@@ -285,7 +285,7 @@ namespace Jalmebex.PhonoWriter.Mac
                 {
                     server.Start();
                 }
-                catch (SocketException e) // port already taken, or server stopped
+                catch (SocketException e) // port already taken
                 {
                     new Log(LogService, nameof(ServerService)).Info(e.Message);
                 }

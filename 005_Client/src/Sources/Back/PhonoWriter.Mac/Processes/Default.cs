@@ -38,9 +38,18 @@ namespace Jalmebex.PhonoWriter.Mac
         public bool UsesTypingBuffer { get; private set; }
 
         /// <summary>
-        /// Focused element of the frontmost application
+        /// Focused element of the frontmost application, to release once used
         /// </summary>
-        public IntPtr FocusedElement => AXAPI.GetAttributePtr(AXAPI.AXUIElementCreateSystemWide(), AXAPI.AXAttributes.AXFocusedUIElement);
+        public IntPtr FocusedElement
+        {
+            get
+            {
+                var systemWide = AXAPI.AXUIElementCreateSystemWide();
+                var element = AXAPI.GetAttributePtr(systemWide, AXAPI.AXAttributes.AXFocusedUIElement);
+                AXAPI.Release(systemWide);
+                return element;
+            }
+        }
 
         #region ISpyProcess
         public override string Click() => CurrentWord(TextBeforeCaret());
@@ -114,8 +123,11 @@ namespace Jalmebex.PhonoWriter.Mac
             {
                 AXAPI.SetRangeAttribute(element, AXAPI.AXAttributes.AXSelectedTextRange, TextUtils.FindWordBoundries(value, new NSRange(caret, 0)));
                 AXAPI.SetStringAttribute(element, AXAPI.AXAttributes.AXSelectedText, prediction);
+                AXAPI.Release(element);
                 return;
             }
+
+            AXAPI.Release(element);
 
             for (var i = 0; i < text.Length; i++)
                 PostKey(DeleteKey, null);
@@ -125,7 +137,13 @@ namespace Jalmebex.PhonoWriter.Mac
             _typingBuffer.Append(prediction);
         }
 
-        public override string Selection() => AXAPI.GetStringAttribute(FocusedElement, AXAPI.AXAttributes.AXSelectedText);
+        public override string Selection()
+        {
+            var element = FocusedElement;
+            var selection = AXAPI.GetStringAttribute(element, AXAPI.AXAttributes.AXSelectedText);
+            AXAPI.Release(element);
+            return selection;
+        }
         #endregion
 
         public void ClearTypingBuffer()
@@ -138,7 +156,9 @@ namespace Jalmebex.PhonoWriter.Mac
         /// </summary>
         public string TextBeforeCaret()
         {
-            UsesTypingBuffer = !TryRead(FocusedElement, out var text, out var caret);
+            var element = FocusedElement;
+            UsesTypingBuffer = !TryRead(element, out var text, out var caret);
+            AXAPI.Release(element);
             return UsesTypingBuffer ? _typingBuffer.ToString() : text.Substring(0, caret);
         }
 
