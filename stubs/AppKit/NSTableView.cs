@@ -85,8 +85,6 @@ namespace AppKit
 		/// <summary>
 		/// The cell of the selected row in the first column
 		/// </summary>
-		public NSCell SelectedCell => new NSCell { StringValue = SelectedRow >= 0 && _columns.Count > 0 ? Text(_cells[SelectedRow][0]) : "" };
-
 		internal nint TopRow { get; private set; }
 
 		public NSTableColumn[] TableColumns() => _columns.ToArray();

@@ -203,8 +203,7 @@ namespace Jalmebex.PhonoWriter.Mac
 
             text = valuePtr == IntPtr.Zero ? null : NSValue.ValueFromPointer(valuePtr).NonretainedObjectValue?.Description;
 
-            if (valuePtr != IntPtr.Zero)
-                AXAPI.CFRelease(valuePtr);
+            AXAPI.Release(valuePtr);
 
             caret = text == null ? 0 : (int)Math.Clamp(AXAPI.GetRangeAttribute(element, AXAPI.AXAttributes.AXSelectedTextRange).Location, 0, text.Length);
 
