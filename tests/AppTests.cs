@@ -19,7 +19,7 @@ namespace Jalmebex.PhonoWriter.Tests
     /// </summary>
     public class AppFixture
     {
-        public static readonly string Bundle = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../005_Client/bin/PhonoWriter.app"));
+        public static readonly string Bundle = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../PhonoWriter/bin/PhonoWriter.app"));
 
         public readonly Mac.App App;
         internal readonly SharedApp Others = SharedApp.Current;

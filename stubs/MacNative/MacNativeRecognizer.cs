@@ -1,4 +1,4 @@
-// Stands in for the binding Apple's generator makes from 003_bindingsframework with the maker's native recognizer framework:
+// Stands in for the binding Apple's generator makes from BindingsFramework with the maker's native recognizer framework:
 // it recognizes a recording made by the NSSpeechSynthesizer stand-in.
 using System;
 using System.Collections.Concurrent;
