@@ -145,9 +145,9 @@ namespace Jalmebex.PhonoWriter.Mac
 		[GeneratedCode ("iOS Designer", "1.0")]
 		partial void DefinitionsFontButton_Clicked (AppKit.NSButton sender);
 
-		[Action ("DictionaryConboBox_Changed:")]
+		[Action ("DictionaryComboBox_Changed:")]
 		[GeneratedCode ("iOS Designer", "1.0")]
-		partial void DictionaryConboBox_Changed (Foundation.NSObject sender);
+		partial void DictionaryComboBox_Changed (Foundation.NSObject sender);
 
 		[Action ("FontButton_Clicked:")]
 		[GeneratedCode ("iOS Designer", "1.0")]

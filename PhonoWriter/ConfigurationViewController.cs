@@ -245,9 +245,9 @@ namespace Jalmebex.PhonoWriter.Mac
 
 		private void RefreshVoiceCombobox()
 		{
-			string currentIso = App.LanguagessManager.Languages[(int)DictionaryComboBox.SelectedIndex].Iso;
+			string currentIso = App.LanguagesManager.Languages[(int)DictionaryComboBox.SelectedIndex].Iso;
 			List<string> voices = App.SpeechEnginesManager.CurrentEngine.AvailableVoices;
-			List<string> filteredVoices = voices.Where(lng => lng.Contains("(" + currentIso + ")")).ToList();
+			List<string> filteredVoices = voices.Where(voice => voice.Contains("(" + currentIso + ")")).ToList();
 			if (filteredVoices.Count > 0)
 				voices = filteredVoices;
 			VoiceComboBox.DataSource = new StringsComboBoxDataSource(voices);
@@ -290,13 +290,13 @@ namespace Jalmebex.PhonoWriter.Mac
 			PredictionsFontButton.Title = string.Format("{0} {1}", Configuration.PredictionsFont, Configuration.PredictionsFontSize);
 
 			// dictionnaries
-			DictionaryComboBox.DataSource = new StringsComboBoxDataSource(App.LanguagessManager.Languages.Select(s => s.Label).ToList());
+			DictionaryComboBox.DataSource = new StringsComboBoxDataSource(App.LanguagesManager.Languages.Select(s => s.Label).ToList());
 			DictionaryComboBox.SelectItem(Configuration.Dictionary - 1);
 
 			// voice
 			VoiceVolumeSlider.FloatValue = Configuration.VoiceVolume;
 			VoiceSpeedSlider.FloatValue = Configuration.VoiceSpeed;
-			foreach (var lang in App.LanguagessManager.Languages)
+			foreach (var lang in App.LanguagesManager.Languages)
 				LanguagesComboBox.Add(new NSString(lang.Label));
 			LanguagesComboBox.SelectItem(Math.Max(0, Configuration.Language - 1));
 
@@ -482,7 +482,7 @@ namespace Jalmebex.PhonoWriter.Mac
 		}
 
 		[Export("setProviderModelArray:")]
-		public void SetProvider(NSMutableArray array)
+		public void SetProviders(NSMutableArray array)
 		{
 			WillChangeValue("providerModelArray");
 			_providers = array;

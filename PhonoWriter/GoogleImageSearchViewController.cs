@@ -65,7 +65,7 @@ namespace Jalmebex.PhonoWriter.Mac
 			ImageUtil.Upload(app.Constants.IMAGES_CUSTOM_PATH, url, image);
 
 			word.Image = image.Id;
-			app.LanguagessManager.GetLanguage(word.Language).Update(word);
+			app.LanguagesManager.GetLanguage(word.Language).Update(word);
 
 			PictureUpdated?.Invoke(this, word);
 			View.Window.Close();

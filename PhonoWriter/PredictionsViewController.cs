@@ -240,7 +240,7 @@ namespace Jalmebex.PhonoWriter.Mac
 
 			try
 			{
-				_selectedWord = App.LanguagessManager.GetLanguage(App.Configuration.Dictionary).Words.Single(s => s.Text == prediction.ToLower());
+				_selectedWord = App.LanguagesManager.GetLanguage(App.Configuration.Dictionary).Words.Single(s => s.Text == prediction.ToLower());
 			}
 			catch 
 			{

@@ -61,35 +61,33 @@ namespace Jalmebex.PhonoWriter.Mac
 
 		private void Save()
 		{
-			var dictionary = App.LanguagessManager.Languages[App.Configuration.Dictionary - 1];
-			var datas = TextView.TextStorage.MutableString.ToString();
-			var matches = regex.Matches(datas);
+			var dictionary = App.LanguagesManager.Languages[App.Configuration.Dictionary - 1];
+			var matches = regex.Matches(TextView.TextStorage.MutableString.ToString());
 
 			if (matches.Count == 1)
 			{
-				CreateWordInCurrentDictionnary(matches[0].Value);
+				CreateWordInCurrentDictionary(matches[0].Value);
 			}
 
-			foreach (var match in pairs)
+			foreach (var pair in pairs)
 			{
-				var firstWord = CreateWordInCurrentDictionnary(match.Item1);
-				var secondWord = CreateWordInCurrentDictionnary(match.Item2);
+				var firstWord = CreateWordInCurrentDictionary(pair.Item1);
+				var secondWord = CreateWordInCurrentDictionary(pair.Item2);
 
 				App.PredictionsService.UpdateRelationship(dictionary, firstWord.Text, secondWord.Text);
 			}
 		}
 
-		private Word CreateWordInCurrentDictionnary(string word)
+		private Word CreateWordInCurrentDictionary(string word)
 		{
-			var dictionary = App.LanguagessManager.Languages[App.Configuration.Dictionary - 1];
-			var lang = Fuzzy.Current(word, (Core.Enumerations.LanguagesEnum)dictionary.Id);
-			return dictionary.Create(new Word(dictionary.Id, word, lang));
+			var dictionary = App.LanguagesManager.Languages[App.Configuration.Dictionary - 1];
+			var fuzzy = Fuzzy.GetKey(word, (Core.Enumerations.LanguagesEnum)dictionary.Id);
+			return dictionary.Create(new Word(dictionary.Id, word, fuzzy));
 		}
 
 		private void UpdateStatus()
 		{ 
-			var datas = TextView.Value;
-			var matches = regex.Matches(datas);
+			var matches = regex.Matches(TextView.Value);
 			
 			pairs.Clear();
 			

@@ -44,7 +44,7 @@ namespace Jalmebex.PhonoWriter.Mac
 
         private Core.Database.Models.Language Dictionary
         {
-            get { return App.LanguagessManager.Languages[(int)DictionariesComboBox.SelectedIndex]; }
+            get { return App.LanguagesManager.Languages[(int)DictionariesComboBox.SelectedIndex]; }
         }
 
         private List<Word> _words = new List<Word>();
@@ -112,7 +112,7 @@ namespace Jalmebex.PhonoWriter.Mac
 
             if (_definitionChanged && WordsTV.SelectedWord != null)
             {
-                string text = (string)(NSString)((NSMutableAttributedString)DefinitionTextView.TextStorage).MutableString;
+                string text = DefinitionTextView.TextStorage.MutableString;
 
                 Word word = WordsTV.SelectedWord;
                 word.Definition = App.Current.DatabaseController.DefinitionsController.Create(text, 1);
@@ -134,12 +134,12 @@ namespace Jalmebex.PhonoWriter.Mac
 
         private void UpdateDefinition(Word word)
         {
-            bool HasHidden = word == null;
+            bool hidden = word == null;
 
             DefinitionTextView.Value = string.Empty;
-            DefinitionTextView.Hidden = HasHidden;
+            DefinitionTextView.Hidden = hidden;
 
-            if (HasHidden == false)
+            if (hidden == false)
             {
                 Definition definition = word.GetDefinition();
                 if (definition != null)
@@ -187,18 +187,18 @@ namespace Jalmebex.PhonoWriter.Mac
             AlternateWordTV.AlternativeUpdated += AlternateWordTV_AlternativeUpdated;
             AlternateWordTV.SelectionIsChanging += AlternateWordTV_SelectionIsChanging;
 
-            WordsTV.TableColumns()[0].Title = (string)NSBundle.MainBundle.GetLocalizedString("Word", "", null);
-            WordsTV.TableColumns()[1].Title = (string)NSBundle.MainBundle.GetLocalizedString("Balancing", "", null);
-            WordsTV.TableColumns()[2].Title = (string)NSBundle.MainBundle.GetLocalizedString("Correction", "", null);
+            WordsTV.TableColumns()[0].Title = NSBundle.MainBundle.GetLocalizedString("Word", "", null);
+            WordsTV.TableColumns()[1].Title = NSBundle.MainBundle.GetLocalizedString("Balancing", "", null);
+            WordsTV.TableColumns()[2].Title = NSBundle.MainBundle.GetLocalizedString("Correction", "", null);
 
             DefinitionTextView.TextDidBeginEditing += (sender, e) => _definitionChanged = true;
             DefinitionTextView.TextDidEndEditing += (sender, e) => Save();
 
-            foreach (Core.Database.Models.Language language in App.Current.LanguagessManager.Languages)
+            foreach (Core.Database.Models.Language language in App.Current.LanguagesManager.Languages)
             {
                 DictionariesComboBox.Add(new NSString(language.Label));
             }
-            DictionariesComboBox.SelectItem((nint)App.Current.Configuration.Language - 1);
+            DictionariesComboBox.SelectItem(App.Current.Configuration.Language - 1);
         }
 
         private void AlternateWordTV_SelectionIsChanging(object sender, EventArgs e)
@@ -256,8 +256,8 @@ namespace Jalmebex.PhonoWriter.Mac
             NSAlert alert = new NSAlert()
             {
                 AlertStyle = NSAlertStyle.Critical,
-                InformativeText = (string)NSBundle.MainBundle.GetLocalizedString("Please enter a correct value.", "", null),
-                MessageText = (string)NSBundle.MainBundle.GetLocalizedString("Wrong format value", "", null)
+                InformativeText = NSBundle.MainBundle.GetLocalizedString("Please enter a correct value.", "", null),
+                MessageText = NSBundle.MainBundle.GetLocalizedString("Wrong format value", "", null)
             };
             alert.BeginSheet(Window);
         }
@@ -309,7 +309,7 @@ namespace Jalmebex.PhonoWriter.Mac
             string word = SearchTextField.StringValue;
             if (!_words.Any(w => w.Text == word))
             {
-                string fuzzy = Fuzzy.Current(word, (LanguagesEnum)Dictionary.Id);
+                string fuzzy = Fuzzy.GetKey(word, (LanguagesEnum)Dictionary.Id);
                 Word newWord = Dictionary.Create(new Word(Dictionary.Id, word, fuzzy));
                 WordsTV.Add(newWord);
                 WordsTV.SelectRow(WordsTV.RowCount - 1, false);
@@ -378,11 +378,11 @@ namespace Jalmebex.PhonoWriter.Mac
             NSAlert alert = new NSAlert()
             {
                 AlertStyle = NSAlertStyle.Warning,
-                InformativeText = (string)NSBundle.MainBundle.GetLocalizedString("WarningRemoveThisWord", "", null),
-                MessageText = (string)NSBundle.MainBundle.GetLocalizedString("RemoveThisWord", "", null)
+                InformativeText = NSBundle.MainBundle.GetLocalizedString("WarningRemoveThisWord", "", null),
+                MessageText = NSBundle.MainBundle.GetLocalizedString("RemoveThisWord", "", null)
             };
-            alert.AddButton((string)NSBundle.MainBundle.GetLocalizedString("OK", "", null));
-            alert.AddButton((string)NSBundle.MainBundle.GetLocalizedString("Cancel", "", null));
+            alert.AddButton(NSBundle.MainBundle.GetLocalizedString("OK", "", null));
+            alert.AddButton(NSBundle.MainBundle.GetLocalizedString("Cancel", "", null));
 
             if (alert.RunModal() == (long)NSAlertButtonReturn.First)
             {

@@ -23,7 +23,7 @@ namespace Jalmebex.PhonoWriter.Shared
 {
     public abstract class App : IDisposable
     {
-        private FetchTypeEnum _lastPredicitonType;
+        private FetchTypeEnum _lastFetchType;
         private Log _log;
         private bool _predictionIsSelected;
         private string _previousInput;
@@ -32,7 +32,7 @@ namespace Jalmebex.PhonoWriter.Shared
         private String _selectedPrediction;
         private DateTime _lastLog;
         private List<String> _predictions;
-        private String _reading_speach_last_reading;
+        private String _lastReadText;
 
         #region Virtual Keys
         protected abstract Int32 KeyDown { get; }
@@ -343,7 +343,7 @@ namespace Jalmebex.PhonoWriter.Shared
                 DatabaseService = new DatabaseService(Constants.DATABASE_USER_FILE, LogService);
                 DatabaseController = new DatabaseController(DatabaseService);
 
-                LanguagessManager = new LanguagesManager();
+                LanguagesManager = new LanguagesManager();
                 SpeechEnginesManager = new SpeechEnginesManager();
                 TextProvidersManager = new TextProvidersManager();
                 PredictionsProvidersManager = new PredictionsProvidersManager();
@@ -351,7 +351,7 @@ namespace Jalmebex.PhonoWriter.Shared
 
                 InitializeSpyService();
 
-                LanguagessManager.Initialize();
+                LanguagesManager.Initialize();
                 PredictionsProvidersManager.AddProvider("localhost", new LocalProvider(PredictionsService));
 
             });
@@ -376,8 +376,7 @@ namespace Jalmebex.PhonoWriter.Shared
             //we could create these objects right away but we need the current version number
             //and configuration file path to prepare Windows Service settings
             //maybe the ordering could change later
-            Version currentVersion = new Version(Version);
-            UpdateService = new DesktopUpdateService(LogService, currentVersion, Constants.CONFIGURATION_FILE, Current.Constants.IMAGES_CUSTOM_PATH, Current.Constants.DATABASE_FILE, Current.Constants.DATABASE_USER_FILE);
+            UpdateService = new DesktopUpdateService(LogService, new Version(Version), Constants.CONFIGURATION_FILE, Current.Constants.IMAGES_CUSTOM_PATH, Current.Constants.DATABASE_FILE, Current.Constants.DATABASE_USER_FILE);
 
             ConfigureUpdateService();
 
@@ -438,9 +437,9 @@ namespace Jalmebex.PhonoWriter.Shared
 
                 _log.Debug("Apply [_currentInput : '{0}', _previousInput : '{1}', prediction : '{2}']", _currentInput, previousInput, prediction);
 
-                var language = LanguagessManager.Languages[Configuration.Dictionary - 1];
+                var language = LanguagesManager.Languages[Configuration.Dictionary - 1];
 
-                if (!String.IsNullOrWhiteSpace(previousInput) && _lastPredicitonType != FetchTypeEnum.TypingBuffer)
+                if (!String.IsNullOrWhiteSpace(previousInput) && _lastFetchType != FetchTypeEnum.TypingBuffer)
                 {
                     PredictionsService.UpdateRelationship(language, previousInput, prediction);
                 }
@@ -453,7 +452,7 @@ namespace Jalmebex.PhonoWriter.Shared
                     language.Update(word);
                 }
 
-                if (_lastPredicitonType == FetchTypeEnum.TypingBuffer)
+                if (_lastFetchType == FetchTypeEnum.TypingBuffer)
                 {
                     TextProvidersManager.CurrentProvider.Activate();
                     TextProvidersManager.CurrentProvider.Apply(_currentInput, prediction);
@@ -600,7 +599,7 @@ namespace Jalmebex.PhonoWriter.Shared
         }
 
         public DatabaseController DatabaseController { get; private set; }
-        public LanguagesManager LanguagessManager { get; private set; }
+        public LanguagesManager LanguagesManager { get; private set; }
         public SpeechEnginesManager SpeechEnginesManager { get; private set; }
         public PredictionsProvidersManager PredictionsProvidersManager { get; private set; }
         public TextProvidersManager TextProvidersManager { get; private set; }
@@ -627,7 +626,7 @@ namespace Jalmebex.PhonoWriter.Shared
                 SpeechEnginesManager.CurrentEngine.SetVoiceToUse(Configuration.VoiceName);
             }
 
-            LanguagessManager.CurrentLanguage = LanguagessManager.Languages[Configuration.Dictionary - 1];
+            LanguagesManager.CurrentLanguage = LanguagesManager.Languages[Configuration.Dictionary - 1];
 
             if (Configuration.ShowEditor)
             {
@@ -659,7 +658,7 @@ namespace Jalmebex.PhonoWriter.Shared
                     _selectedPrediction = prediction;
 
                     //Introduce 200ms lag to stop speech spam when typing long word with fast predictions
-                    Task.Delay(200).ContinueWith(action =>
+                    Task.Delay(200).ContinueWith(task =>
                     {
                         if (_selectedPrediction != prediction)
                             return;
@@ -699,19 +698,19 @@ namespace Jalmebex.PhonoWriter.Shared
 
             if (Configuration.PictographicHidePictureless)
             {
-                var picturelessPredictions = new List<string>();
-                var words = LanguagessManager.GetLanguage((LanguagesEnum)Configuration.Dictionary).Words;
+                var illustratedPredictions = new List<string>();
+                var words = LanguagesManager.GetLanguage(Configuration.Dictionary).Words;
 
                 for (var i = 0; i < predictions.Count; i++)
                 {
                     var word = words.Where(w => w.Text == predictions[i]);
                     if (word.Any() && word.First().Image > 0)
                     {
-                        picturelessPredictions.Add(predictions[i]);
+                        illustratedPredictions.Add(predictions[i]);
                     }
                 }
 
-                predictions = picturelessPredictions;
+                predictions = illustratedPredictions;
             }
 
             String previousWord = "";
@@ -722,7 +721,7 @@ namespace Jalmebex.PhonoWriter.Shared
             });
 
             if ((!string.IsNullOrWhiteSpace(e.Input) && Char.IsUpper(e.Input[0]))
-                || (previousWord == "" && _lastPredicitonType != FetchTypeEnum.TypingBuffer))
+                || (previousWord == "" && _lastFetchType != FetchTypeEnum.TypingBuffer))
             {
                 predictions = predictions.Select(s => Char.ToUpper(s[0]) + s.Substring(1)).ToList();
             }
@@ -801,7 +800,7 @@ namespace Jalmebex.PhonoWriter.Shared
             {
                 Apply(PredictionsWindow.SelectedPrediction);
             }
-            else if (key == KeyEscape && !SpyService.OptionKeyisDown())//if escape key is pressed, clear current predictions
+            else if (key == KeyEscape && !SpyService.OptionKeyIsDown())//if escape key is pressed, clear current predictions
             {
                 ClearPredictions();
             }
@@ -837,7 +836,7 @@ namespace Jalmebex.PhonoWriter.Shared
 
             //This looks odd, because fired twice in a row for every keypress (With emtpy and empty+separator inputs)
 
-            if (_lastPredicitonType == FetchTypeEnum.TypingBuffer)
+            if (_lastFetchType == FetchTypeEnum.TypingBuffer)
                 return;
 
             _previousInput = e.PreviousWord;
@@ -852,7 +851,7 @@ namespace Jalmebex.PhonoWriter.Shared
                 0,
                 Configuration.NextWordPredictionsNumber);
 
-            _lastPredicitonType = FetchTypeEnum.Separator;
+            _lastFetchType = FetchTypeEnum.Separator;
         }
 
 
@@ -881,7 +880,7 @@ namespace Jalmebex.PhonoWriter.Shared
                     {
                         return;
                     }
-                    if (e.Text == _reading_speach_last_reading)
+                    if (e.Text == _lastReadText)
                     {
                         return;
                     }
@@ -893,7 +892,7 @@ namespace Jalmebex.PhonoWriter.Shared
                             SpeechEnginesManager.CurrentEngine.Stop();
                         }
 
-                        _reading_speach_last_reading = e.Text;
+                        _lastReadText = e.Text;
 
                         var language = LanguageUtil.ConvertLanguageToString(Configuration.Dictionary, true);
                         SpeechEnginesManager.CurrentEngine.Speak(e.Text, language, Configuration.VoiceVolume, Configuration.VoiceSpeed);
@@ -916,7 +915,7 @@ namespace Jalmebex.PhonoWriter.Shared
                 string previousWord = TextProvidersManager.CurrentProvider.GetPreviousWord();
                 string context = TextProvidersManager.CurrentProvider.GetCurrentSentence();
 
-                _lastPredicitonType = e.FetchType;
+                _lastFetchType = e.FetchType;
 
                 PredictionsProvidersManager.Request(
                     previousWord,

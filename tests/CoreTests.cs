@@ -62,15 +62,15 @@ namespace Jalmebex.PhonoWriter.Tests
             var french = new[] { ("phonétique", "fonétik"), ("maison", "mézon"), ("bonjour", "bonjoure"), ("beaucoup", "bocou"), ("manger", "mangé"), ("chat", "cha"), ("garçon", "garson"), ("photo", "foto"), ("guerre", "gaire") };
             foreach (var (word, misspelling) in french)
             {
-                Assert.Equal(Fuzzy.Current(word, LanguagesEnum.French), Fuzzy.Current(misspelling, LanguagesEnum.French));
+                Assert.Equal(Fuzzy.GetKey(word, LanguagesEnum.French), Fuzzy.GetKey(misspelling, LanguagesEnum.French));
             }
             foreach (var (word, misspelling) in new[] { ("house", "hous"), ("phonetic", "fonetik"), ("knight", "nite"), ("please", "pliz") })
             {
-                Assert.Equal(Fuzzy.Current(word, LanguagesEnum.English), Fuzzy.Current(misspelling, LanguagesEnum.English));
+                Assert.Equal(Fuzzy.GetKey(word, LanguagesEnum.English), Fuzzy.GetKey(misspelling, LanguagesEnum.English));
             }
-            Assert.NotEqual(Fuzzy.Current("bon", LanguagesEnum.French), Fuzzy.Current("bonne", LanguagesEnum.French));
-            Assert.NotEqual(Fuzzy.Current("chat", LanguagesEnum.French), Fuzzy.Current("chien", LanguagesEnum.French));
-            Assert.Equal("e", Fuzzy.Current("est", LanguagesEnum.French));
+            Assert.NotEqual(Fuzzy.GetKey("bon", LanguagesEnum.French), Fuzzy.GetKey("bonne", LanguagesEnum.French));
+            Assert.NotEqual(Fuzzy.GetKey("chat", LanguagesEnum.French), Fuzzy.GetKey("chien", LanguagesEnum.French));
+            Assert.Equal("e", Fuzzy.GetKey("est", LanguagesEnum.French));
         }
 
         [Fact]
@@ -78,7 +78,7 @@ namespace Jalmebex.PhonoWriter.Tests
         {
             var languages = _dictionary.Open();
             Assert.Equal(new[] { "fr:Français", "en:English" }, languages.Select(l => l.Iso + ":" + l.Label));
-            Assert.All(languages.SelectMany(l => l.Words), w => Assert.Equal(Fuzzy.Current(w.Text, (LanguagesEnum)w.Language), w.Fuzzy));
+            Assert.All(languages.SelectMany(l => l.Words), w => Assert.Equal(Fuzzy.GetKey(w.Text, (LanguagesEnum)w.Language), w.Fuzzy));
             Assert.DoesNotContain(languages[0].Words, w => w.Text == "content");
             var bonjour = Find(languages[0], "bonjour");
             Assert.Contains(languages[0].Alternatives, a => a.Text == "bjr" && a.Word == bonjour.Id);
@@ -92,9 +92,9 @@ namespace Jalmebex.PhonoWriter.Tests
         {
             var french = _dictionary.Open()[0];
             var bonjour = Find(french, "bonjour");
-            Assert.Same(bonjour, french.Create(new Word(1, "Bonjour", Fuzzy.Current("Bonjour", LanguagesEnum.French))));
+            Assert.Same(bonjour, french.Create(new Word(1, "Bonjour", Fuzzy.GetKey("Bonjour", LanguagesEnum.French))));
 
-            var content = french.Create(new Word(1, "Content", Fuzzy.Current("content", LanguagesEnum.French)));
+            var content = french.Create(new Word(1, "Content", Fuzzy.GetKey("content", LanguagesEnum.French)));
             Assert.True(content.Id > 0);
             var alternative = french.Create(new Alternative(content, "kontan"));
             Assert.Contains(content, french.Words);

@@ -38,7 +38,7 @@ namespace Jalmebex.PhonoWriter.Tests
         [Fact]
         public void UpdateRelationship_learns_pairs_the_relationship_predictor_offers()
         {
-            var french = _app.LanguagessManager.GetLanguage(LanguagesEnum.French);
+            var french = _app.LanguagesManager.GetLanguage(LanguagesEnum.French);
             var pairs = _app.DatabaseController.PairsController;
             int je = french.Words.Find(w => w.Text == "je").Id, phonetique = french.Words.Find(w => w.Text == "phonétique").Id;
             int count = pairs.ResearchByFirstWord(french.Words.Find(w => w.Id == je)).Count;

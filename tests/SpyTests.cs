@@ -62,7 +62,7 @@ namespace Jalmebex.PhonoWriter.Tests
             }
 
             Assert.Equal(("je", "je ", ""), (probe.Last.PreviousWord, probe.Last.Context, probe.Last.Text));
-            var language = App.LanguagessManager.GetLanguage(App.Configuration.Dictionary);
+            var language = App.LanguagesManager.GetLanguage(App.Configuration.Dictionary);
             var expected = new MacRelationshipPredictor().Predict("", "je ", App.Configuration.NextWordPredictionsNumber, language, new ParallelOptions());
             Assert.Equal(expected.Select(p => p.Text), Predictions);
         }

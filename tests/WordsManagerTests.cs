@@ -14,7 +14,7 @@ namespace Jalmebex.PhonoWriter.Tests
     {
         public WordsManagerTests(AppFixture fixture) : base(fixture) { }
 
-        private Language French => App.LanguagessManager.GetLanguage(1);
+        private Language French => App.LanguagesManager.GetLanguage(1);
 
         private string Custom(string file) => Path.Combine(App.Constants.IMAGES_CUSTOM_PATH, file);
 
@@ -59,7 +59,7 @@ namespace Jalmebex.PhonoWriter.Tests
             Host.Select("PredictionsTableView", Predictions.IndexOf("Zorglub"));
             Assert.Equal("Un mot inventé.", Outlet<NSTextView>(App.PredictionsViewController, "DefinitionTextView").Value);
 
-            App.LanguagessManager.Initialize();
+            App.LanguagesManager.Initialize();
             Search("zorglub");
             var word = Words.SelectedWord;
             Assert.Equal((12, "Un mot inventé.", "zrglb"), (word.Occurrence, word.GetDefinition().Text, French.Alternatives.Single(a => a.Word == word.Id).Text));

@@ -38,7 +38,7 @@ namespace Jalmebex.PhonoWriter.Shared.Predictions
             });
 
             var options = new ParallelOptions { CancellationToken = cancellation.Token };
-            var language = App.Current.LanguagessManager.GetLanguage(request.Language);
+            var language = App.Current.LanguagesManager.GetLanguage(request.Language);
             string input = request.Text.ToLowerInvariant();
             var predictions = new List<PredictionValue>();
 
@@ -120,7 +120,7 @@ namespace Jalmebex.PhonoWriter.Shared.Predictions
         /// </summary>
         private static IEnumerable<PredictionValue> PredictFuzzy(string input, int number, Language language)
         {
-            string key = number == 0 ? "" : Algorithms.Fuzzy.Fuzzy.Current(input, (LanguagesEnum)language.Id);
+            string key = number == 0 ? "" : Algorithms.Fuzzy.Fuzzy.GetKey(input, (LanguagesEnum)language.Id);
             if (key.Length == 0)
             {
                 return Enumerable.Empty<PredictionValue>();

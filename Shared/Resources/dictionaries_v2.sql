@@ -1,5 +1,5 @@
 -- PhonoWriter dictionaries (French and English), built into dictionaries_v2.db by Shared.csproj with sqlite3.
--- words.fuzzy holds Fuzzy.Current(text, language); images.file_name is a picture of Contents/Resources/Images.
+-- words.fuzzy holds Fuzzy.GetKey(text, language); images.file_name is a picture of Contents/Resources/Images.
 BEGIN;
 CREATE TABLE version (number TEXT NOT NULL);
 CREATE TABLE languages (id INTEGER PRIMARY KEY AUTOINCREMENT, iso TEXT, label TEXT);

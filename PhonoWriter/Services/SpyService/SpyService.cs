@@ -153,7 +153,7 @@ public class SpyService : Shared.Services.SpyService.SpyService
         var key = (int)AXAPI.CGEventGetIntegerValueField(eventRef, 9);
 
         ShiftIsDown = flags.HasFlag(CGEventFlags.Shift);
-        OptionisDown = flags.HasFlag(CGEventFlags.Alternate);
+        OptionIsDown = flags.HasFlag(CGEventFlags.Alternate);
         CommandIsDown = flags.HasFlag(CGEventFlags.Command);
 
         if (type == CGEventType.FlagsChanged)

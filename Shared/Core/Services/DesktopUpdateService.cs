@@ -24,7 +24,7 @@ namespace Jalmebex.PhonoWriter.Core.Services
         public static string LegacyPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".phonowriter");
 
         /// <summary>
-        /// What the 7 steps add to a 2.0 user database (tables languages, words without fuzzy, alternatives without language, pairs, definitions, images).
+        /// The 7 migration steps applied to a 2.0 user database (which has the tables languages, words without fuzzy, alternatives without language, pairs, definitions and images).
         /// </summary>
         private static readonly string[][] MigrationSteps =
         {
@@ -55,7 +55,7 @@ namespace Jalmebex.PhonoWriter.Core.Services
         }
 
         /// <summary>
-        /// One message a migration step, in order.
+        /// One message per migration step, in order.
         /// </summary>
         public string[] MigrationStrings { get; set; }
 
@@ -173,7 +173,7 @@ namespace Jalmebex.PhonoWriter.Core.Services
                     {
                         foreach (Word word in connection.Table<Word>().ToList())
                         {
-                            word.Fuzzy = Fuzzy.Current(word.Text, (LanguagesEnum)word.Language);
+                            word.Fuzzy = Fuzzy.GetKey(word.Text, (LanguagesEnum)word.Language);
                             connection.Update(word);
                         }
                     }

@@ -75,7 +75,7 @@ namespace Jalmebex.PhonoWriter.Shared.Services.SpyService
     private int _lastFocusedProcess;
 
     public bool ShiftIsDown = false;
-    public bool OptionisDown = false;
+    public bool OptionIsDown = false;
     public bool CommandIsDown = false;
 
     public abstract void GetTextPositionAsync();
@@ -92,7 +92,7 @@ namespace Jalmebex.PhonoWriter.Shared.Services.SpyService
       Activate();
       // Give text editors that react slowly to inputs some time
       // before the replacement.
-      Task.Delay(100).ContinueWith(arg =>
+      Task.Delay(100).ContinueWith(task =>
       {
         DispatchToMain(() =>
         {
@@ -219,9 +219,9 @@ namespace Jalmebex.PhonoWriter.Shared.Services.SpyService
       return ShiftIsDown;
     }
 
-    public bool OptionKeyisDown()
+    public bool OptionKeyIsDown()
     {
-      return OptionisDown;
+      return OptionIsDown;
     }
 
     public bool CommandKeyIsDown()

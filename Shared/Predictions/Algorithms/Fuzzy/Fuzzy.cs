@@ -27,7 +27,7 @@ namespace Jalmebex.PhonoWriter.Shared.Predictions.Algorithms.Fuzzy
             { "ea|ie", "i" }, { "oo|ou|ew", "u" }, { "[ae][iy]", "A" }, { "y", "i" }, { "z", "s" }, { "(?<=.)e$", "" }
         };
 
-        public static string Current(string word, LanguagesEnum language)
+        public static string GetKey(string word, LanguagesEnum language)
         {
             string key = word.ToLowerInvariant().Replace("ç", "s").Normalize(NormalizationForm.FormD);
             key = new string(key.Where(char.IsLetter).ToArray());

@@ -40,7 +40,7 @@ namespace Jalmebex.PhonoWriter.Mac
             NSFontPanel.SharedFontPanel.OrderFront(this);
         }
 
-        partial void DictionaryConboBox_Changed(NSObject sender)
+        partial void DictionaryComboBox_Changed(NSObject sender)
         {
             RefreshVoiceCombobox();
         }
