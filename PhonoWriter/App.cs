@@ -71,9 +71,9 @@ namespace Jalmebex.PhonoWriter.Mac
 
         public override Shared.IConfiguration Configuration { get; protected set; }
 
-        protected override int KeyDown { get { return 125; } }
-        protected override int KeyEscape { get { return 53; } }
-        protected override int KeyEnter { get { return 76; } }
+        protected override int KeyDown { get { return (int)NSKey.DownArrow; } }
+        protected override int KeyEscape { get { return (int)NSKey.Escape; } }
+        protected override int KeyEnter { get { return (int)NSKey.KeypadEnter; } }
         protected override int KeyF1 { get { return 122; } }
         protected override int KeyF2 { get { return 120; } }
         protected override int KeyF3 { get { return 99; } }
@@ -86,8 +86,8 @@ namespace Jalmebex.PhonoWriter.Mac
         protected override int KeyF10 { get { return 109; } }
         protected override int KeyF11 { get { return 103; } }
         protected override int KeyF12 { get { return 111; } }
-        protected override int KeyReturn { get { return 36; } }
-        protected override int KeyUp { get { return 126; } }
+        protected override int KeyReturn { get { return (int)NSKey.Return; } }
+        protected override int KeyUp { get { return (int)NSKey.UpArrow; } }
 
         protected override void AlertAlreadyRunning(string message)
         {
@@ -134,8 +134,7 @@ namespace Jalmebex.PhonoWriter.Mac
             };
             alert.AddButton(Foundation.NSBundle.MainBundle.GetLocalizedString("Yes"));
             alert.AddButton(Foundation.NSBundle.MainBundle.GetLocalizedString("No"));
-            var response = alert.RunSheetModal(null);
-            return response == 1000;
+            return alert.RunSheetModal(null) == (long)NSAlertButtonReturn.First;
         }
         protected override void AlertUpdateDownloadError()
         {
@@ -179,34 +178,31 @@ namespace Jalmebex.PhonoWriter.Mac
             });
         }
 
-        private void SpyService_CaretPositionFound1(object sender, SimpleRectArg e)
+        private void SpyService_CaretPositionFound(object sender, SimpleRectArg e)
         { //we get new screen coordinates, need to check if they are not too close the monitor border so thet the window is still fully displayed on the screen :
             if (Configuration.FollowCaret == false)
                 return;
             this.DispatchToUI(() =>
             {
-                float caretBottom = e.Y;
                 float caretLeft = e.X;
                 var displays = AppKit.NSScreen.Screens;
-                var primary = displays[0].Frame;
+                var screenFrame = displays[0].Frame;
                 foreach (var screen in displays)
                     if (caretLeft >= screen.Frame.X)
                         if (caretLeft <= screen.Frame.X + screen.Frame.Width)
-                            primary = screen.Frame;
-
-                var screenHeight = primary.Height;
+                            screenFrame = screen.Frame;
 
                 var predictionsWindowSize = this.PredictionsWindowController.Window.Frame.Size;
                 double newLeft = e.X - 10; //10 pix left of caret X
-                if ((newLeft + predictionsWindowSize.Width) > primary.X + primary.Width) //prediction window
+                if ((newLeft + predictionsWindowSize.Width) > screenFrame.X + screenFrame.Width) //prediction window
                 {
-                    newLeft = primary.X + primary.Width - predictionsWindowSize.Width;
+                    newLeft = screenFrame.X + screenFrame.Width - predictionsWindowSize.Width;
                 }
 
-                double newTop = primary.Height - e.Y - predictionsWindowSize.Height - 40;
+                double newTop = screenFrame.Height - e.Y - predictionsWindowSize.Height - 40;
                 if (newTop < 0)
                 {
-                    newTop = primary.Height - e.Y + 10; //10 px over the caret.
+                    newTop = screenFrame.Height - e.Y + 10; //10 px over the caret.
                 }
 
                 var frame = new CoreGraphics.CGRect(newLeft, newTop, predictionsWindowSize.Width, predictionsWindowSize.Height);
@@ -226,7 +222,7 @@ namespace Jalmebex.PhonoWriter.Mac
 
                 PredictionsWindowController = _storyboard.InstantiateControllerWithIdentifier("PredictionsWindow") as PredictionsWindowController;
                 PredictionsViewController = PredictionsWindowController.View;
-                PredictionsViewController.PredictionsFont = NSFont.FromFontName(Configuration.Font, (float)Configuration.FontSize);
+                PredictionsViewController.PredictionsFont = NSFont.FromFontName(Configuration.Font, Configuration.FontSize);
                 PredictionsViewController.PredictionSelected += (sender, e) => { };
 
                 ConfigurationWindowController = _storyboard.InstantiateControllerWithIdentifier("ConfigurationWindow") as ConfigurationWindowController;
@@ -253,7 +249,7 @@ namespace Jalmebex.PhonoWriter.Mac
 
             StartServer();
 
-            SpyService.CaretPositionFound += SpyService_CaretPositionFound1;
+            SpyService.CaretPositionFound += SpyService_CaretPositionFound;
             SpyService.TogglePredictionWindowsRequested += SpyService_TogglePredictionWindowsRequested;
         }
         MacRelationshipPredictor _macRelationshipPredictor;

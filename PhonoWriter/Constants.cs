@@ -21,8 +21,8 @@ namespace Jalmebex.PhonoWriter.Mac
 
         public override string RESOURCES_PATH => Path.Combine(NSBundle.MainBundle.BundlePath, "Contents", "Resources");
 
-        public override string DATABSE_FILE_NAME => "dictionaries_v2.db";
+        public override string DATABASE_FILE_NAME => "dictionaries_v2.db";
 
-        public override string DATABASE_FILE => Path.Combine(this.RESOURCES_PATH, this.DATABSE_FILE_NAME);
+        public override string DATABASE_FILE => Path.Combine(this.RESOURCES_PATH, this.DATABASE_FILE_NAME);
     }
 }

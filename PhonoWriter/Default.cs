@@ -4,6 +4,7 @@ using System;
 using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text;
+using AppKit;
 using CoreGraphics;
 using Foundation;
 using Jalmebex.PhonoWriter.Mac.Services.SpyService;
@@ -13,7 +14,7 @@ namespace Jalmebex.PhonoWriter.Mac
     public class Default : Jalmebex.PhonoWriter.Shared.Services.SpyService.Processes.Default
     {
         private const string CoreGraphicsLibrary = "/System/Library/Frameworks/CoreGraphics.framework/CoreGraphics";
-        private const ushort DeleteKey = 51;
+        private const ushort DeleteKey = (ushort)NSKey.Delete;
         private static readonly char[] _sentenceEnds = { '.', '!', '?', '\n' };
 
         [DllImport(CoreGraphicsLibrary)]
@@ -72,12 +73,12 @@ namespace Jalmebex.PhonoWriter.Mac
                 if (_typingBuffer.Length > 0)
                     _typingBuffer.Length--;
             }
-            else if (CGEventGetFlags(eventRef).HasFlag(CGEventFlags.Command) || key >= 123 && key <= 126)
+            else if (CGEventGetFlags(eventRef).HasFlag(CGEventFlags.Command) || key >= (long)NSKey.LeftArrow && key <= (long)NSKey.UpArrow)
             {
                 // Shortcuts and arrows change the text or the caret in ways the buffer can't follow
                 ClearTypingBuffer();
             }
-            else if (key == 36 || key == 76)
+            else if (key == (long)NSKey.Return || key == (long)NSKey.KeypadEnter)
             {
                 _typingBuffer.Append('\n');
             }
@@ -121,7 +122,7 @@ namespace Jalmebex.PhonoWriter.Mac
 
             if (fetchType != FetchTypeEnum.TypingBuffer && TryRead(element, out var value, out var caret))
             {
-                AXAPI.SetRangeAttribute(element, AXAPI.AXAttributes.AXSelectedTextRange, TextUtils.FindWordBoundries(value, new NSRange(caret, 0)));
+                AXAPI.SetRangeAttribute(element, AXAPI.AXAttributes.AXSelectedTextRange, TextUtils.FindWordBoundaries(value, new NSRange(caret, 0)));
                 AXAPI.SetStringAttribute(element, AXAPI.AXAttributes.AXSelectedText, prediction);
                 AXAPI.Release(element);
                 return;

@@ -24,7 +24,6 @@ namespace Jalmebex.PhonoWriter.Mac
         {
             var results = new List<PredictionValue>();
 
-            var words = context.Split(" ");
             var lastWords = string.Join(" ", context.Split(" ").TakeLast(2));
 
             if (lastWords.LastIndexOf(input) < 0)
@@ -35,7 +34,7 @@ namespace Jalmebex.PhonoWriter.Mac
             var startSelection = context.Length;
             numberOfPredictions = (numberOfPredictions > 5) ? 5 : numberOfPredictions;
 
-            var completionType = (input.Length == 0) ? PredictionType.Completion : PredictionType.Correction;
+            var predictionType = (input.Length == 0) ? PredictionType.Completion : PredictionType.Correction;
             var currentWordLength = 0;
             if(context.Length > 1 && !string.IsNullOrWhiteSpace(context.Substring(context.Length - 1))){
                 currentWordLength = context.Split(" ").Last().Length;
@@ -52,10 +51,10 @@ namespace Jalmebex.PhonoWriter.Mac
 
                 foreach (var comp in completions.Take(numberOfPredictions).Reverse())
                 {
-                    if (completionType == PredictionType.Completion)
+                    if (predictionType == PredictionType.Completion)
                     {
                         if(language.Words.Find(m => m.Text.ToLower() == comp.ToLower()) != null)
-                            results.Add(new PredictionValue(comp, 2f, completionType));
+                            results.Add(new PredictionValue(comp, 2f, predictionType));
                     }
                     else
                     {

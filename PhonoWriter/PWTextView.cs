@@ -33,9 +33,9 @@ namespace Jalmebex.PhonoWriter.Mac
 
         /// <summary>
         /// Add keys to a black list, they'll be ignored if pressed
-        /// @see example, Arrow keys
+        /// e.g. the arrow keys
         /// </summary>
-        /// <param name="keys">List or key codes</param>
+        /// <param name="keys">List of key codes</param>
         public void BlockKeys(List<int> keys)
         {
             keys.ForEach(e => BlockedKeys.Add(e));
@@ -64,9 +64,9 @@ namespace Jalmebex.PhonoWriter.Mac
         /// <param name="theEvent"></param>
         public override void KeyDown(NSEvent theEvent)
         {
-            var isBlocked = BlockedKeys.Contains((int)theEvent.KeyCode);
+            var isBlocked = BlockedKeys.Contains(theEvent.KeyCode);
 
-            OnKeyDown?.Invoke(this, (NSKey)((int)theEvent.KeyCode));
+            OnKeyDown?.Invoke(this, (NSKey)theEvent.KeyCode);
 
             if (isBlocked)
             {
@@ -78,7 +78,7 @@ namespace Jalmebex.PhonoWriter.Mac
 
         public override void KeyUp(NSEvent theEvent)
         {
-            OnKeyUp?.Invoke(this, (NSKey)((int)theEvent.KeyCode));
+            OnKeyUp?.Invoke(this, (NSKey)theEvent.KeyCode);
 
             base.KeyUp(theEvent);
         }
@@ -86,7 +86,7 @@ namespace Jalmebex.PhonoWriter.Mac
         /// <summary>
         /// Remove keys from the black list, they'll be free and trigger base events
         /// </summary>
-        /// <param name="keys">List or key codes</param>
+        /// <param name="keys">List of key codes</param>
         public void UnblockKeys(List<int> keys)
         {
             keys.ForEach(e => BlockedKeys.Remove(e));

@@ -6,7 +6,7 @@ namespace Jalmebex.PhonoWriter.Mac
 {
 	public class TextUtils
 	{
-		public static NSRange FindWordBoundries(string text, NSRange position)
+		public static NSRange FindWordBoundaries(string text, NSRange position)
 		{
 
 			if (position.Location < 0)
@@ -14,7 +14,6 @@ namespace Jalmebex.PhonoWriter.Mac
 				position.Location = 0;
 			}
 
-			// Found coordinates from 0 -> inf;
 			NSRange wordRange = new NSRange(position.Location, 0);
 
 			var isMatch = false;

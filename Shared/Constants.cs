@@ -35,7 +35,7 @@ namespace Jalmebex.PhonoWriter.Shared
 
         public string LOG_FILE => Path.Combine(LOCAL_APP_PATH, "phonowriter.log");
 
-        public string DATABASE_USER_FILE => Path.Combine(LOCAL_APP_PATH, DATABSE_FILE_NAME);
+        public string DATABASE_USER_FILE => Path.Combine(LOCAL_APP_PATH, DATABASE_FILE_NAME);
 
         public virtual string RESOURCES_PATH => Path.Combine(AppContext.BaseDirectory, "Resources");
 
@@ -43,8 +43,8 @@ namespace Jalmebex.PhonoWriter.Shared
 
         public virtual string ENGINES_DIRECTORY_PATH => AppContext.BaseDirectory;
 
-        public virtual string DATABSE_FILE_NAME => "dictionaries_v2.db";
+        public virtual string DATABASE_FILE_NAME => "dictionaries_v2.db";
 
-        public virtual string DATABASE_FILE => Path.Combine(RESOURCES_PATH, DATABSE_FILE_NAME);
+        public virtual string DATABASE_FILE => Path.Combine(RESOURCES_PATH, DATABASE_FILE_NAME);
     }
 }

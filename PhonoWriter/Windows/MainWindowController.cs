@@ -78,7 +78,7 @@ namespace Jalmebex.PhonoWriter.Mac.Windows
         /// </summary>
         public void Apply(string text, string prediction)
         {
-            var range = TextUtils.FindWordBoundries(Editor.Value, Editor.SelectedRange);
+            var range = TextUtils.FindWordBoundaries(Editor.Value, Editor.SelectedRange);
             Editor.Value = Editor.Value.Remove((int)range.Location, (int)range.Length).Insert((int)range.Location, prediction + " ");
             Editor.SelectedRange = new NSRange(range.Location + prediction.Length + 1, 0);
             SeparatorFound?.Invoke(this, new SeparatorFoundArgs(prediction));
@@ -119,7 +119,7 @@ namespace Jalmebex.PhonoWriter.Mac.Windows
         {
             var text = Editor.Value;
             var caret = Editor.SelectedRange;
-            var range = TextUtils.FindWordBoundries(text, caret);
+            var range = TextUtils.FindWordBoundaries(text, caret);
 
             if (range.Length > 0)
             {

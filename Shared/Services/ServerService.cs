@@ -47,18 +47,17 @@ public class ServerService
         _requestsByClient = new ConcurrentDictionary<int, int>();
     }
 
-    long mean;
-    long preds = 1;
+    long _meanPredictionTime;
+    long _predictionNumber = 1;
 
 
     private void HandleClient(object obj)
     {
-        var thread = Thread.CurrentThread;
-        int id = thread.ManagedThreadId;
+        int id = Thread.CurrentThread.ManagedThreadId;
 
         // Get socket
         var client = (TcpClient)obj;
-        var _streamWriter = new StreamWriter(client.GetStream(), System.Text.Encoding.UTF8);
+        var writer = new StreamWriter(client.GetStream(), System.Text.Encoding.UTF8);
         var reader = new StreamReader(client.GetStream(), System.Text.Encoding.UTF8);
         string? data = null;
 
@@ -68,7 +67,7 @@ public class ServerService
         // Communication
         while (client.GetStream().CanRead)
         {
-            int requestGlobalId = 0;
+            int requestNumber = 0;
 
             // Reads the message: each messages must be a line of JSON
             try
@@ -87,9 +86,9 @@ public class ServerService
 
             if (_requestsByClient[id] <= MaxIncompleteRequests)
             {
-                requestGlobalId = _requestsByClient.AddOrUpdate(id, 1, (key, count) => count + 1);
+                requestNumber = _requestsByClient.AddOrUpdate(id, 1, (key, count) => count + 1);
 
-                _log.Info("Client #{0} sent : '{1}' ({2}/{3})", id, data, requestGlobalId, _requestsByClient[id]);
+                _log.Info("Client #{0} sent : '{1}' ({2}/{3})", id, data, requestNumber, _requestsByClient[id]);
 
                 Task.Run(() =>
                 {
@@ -100,7 +99,7 @@ public class ServerService
                             Thread.Sleep(MinTimeBetweenRequests);
 
                         }
-                        if (requestGlobalId != _requestsByClient[id])
+                        if (requestNumber != _requestsByClient[id])
                         {
                             // Request already outdated
                             return;
@@ -111,17 +110,17 @@ public class ServerService
                         sw.Stop();
                         lock (_statisticsLock)
                         {
-                            mean = (mean * (preds - 1) + sw.ElapsedMilliseconds) / preds;
-                            preds++;
-                            Console.WriteLine($"Prediction time : {sw.ElapsedMilliseconds}ms (mean : {mean}ms)");
+                            _meanPredictionTime = (_meanPredictionTime * (_predictionNumber - 1) + sw.ElapsedMilliseconds) / _predictionNumber;
+                            _predictionNumber++;
+                            Console.WriteLine($"Prediction time : {sw.ElapsedMilliseconds}ms (_meanPredictionTime : {_meanPredictionTime}ms)");
                         }
                         _log.Info("{0} predictions found for client #{1} (asked for '{2}')", response.Predictions.Count, id, request.Text);
                         var answerJson = _responseSerializer.Serialize(response);
 
-                        lock (_streamWriter)
+                        lock (writer)
                         {
-                            _streamWriter.WriteLine(answerJson);
-                            _streamWriter.Flush();
+                            writer.WriteLine(answerJson);
+                            writer.Flush();
                         }
                     }
                     catch (Exception e)
@@ -130,7 +129,7 @@ public class ServerService
                     }
 
                     // Done, unless a newer request came meanwhile
-                    _requestsByClient.TryUpdate(id, 0, requestGlobalId);
+                    _requestsByClient.TryUpdate(id, 0, requestNumber);
                 });
             }
         }

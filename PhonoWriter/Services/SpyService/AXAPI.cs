@@ -27,11 +27,11 @@ public static class AXAPI
         public static readonly CFString AXRoleDescription = (CFString)"AXRoleDescription";
         public static readonly CFString AXSelectedText = (CFString)"AXSelectedText";
         public static readonly CFString AXSelectedTextRange = (CFString)"AXSelectedTextRange";
-        public static readonly CFString AXSubRole = (CFString)"AXSubrole";
+        public static readonly CFString AXSubrole = (CFString)"AXSubrole";
         public static readonly CFString AXTitle = (CFString)"AXTitle";
         public static readonly CFString AXValue = (CFString)"AXValue";
         public static readonly CFString AXSelectedChildren = (CFString)"AXSelectedChildren";
-        public static readonly CFString AXBoundsForRangeParameterized = (CFString)"AXBoundsForRangeParameterized";
+        public static readonly CFString AXBoundsForRangeParameterized = (CFString)"AXBoundsForRange";
         public static readonly CFString AXManualAccessibility = (CFString)"AXManualAccessibility";
     }
 
@@ -68,7 +68,7 @@ public static class AXAPI
     public static extern IntPtr AXUIElementCopyAttributeValue(IntPtr element, IntPtr attribute, ref IntPtr pointer);
 
     [DllImport(ApplicationServices, EntryPoint = "AXUIElementCopyAttributeValues")]
-    public static extern IntPtr AXUIElementCopyAttributeValues(IntPtr element, IntPtr attribute, int index, int MaxValues, ref IntPtr pointer);
+    public static extern IntPtr AXUIElementCopyAttributeValues(IntPtr element, IntPtr attribute, int index, int maxValues, ref IntPtr pointer);
 
     [DllImport(ApplicationServices, EntryPoint = "AXUIElementCopyAttributeNames")]
     public static extern IntPtr AXUIElementCopyAttributeNames(IntPtr element, ref IntPtr pointer);
@@ -134,7 +134,7 @@ public static class AXAPI
     
     public static List<string> AcceptedElementTypes = new List<string>();
     public static Log _log;
-    private static bool _targetAttribut_found = false;
+    private static bool _targetElementFound = false;
 
     public enum AXValueTypes
     {
@@ -153,15 +153,15 @@ public static class AXAPI
     	HidSystemState = 1
     }
 
-    public static void GetUIElementsFromPID(int pid, int recursing = 999)
+    public static void GetUIElementsFromPID(int pid, int maxDepth = 999)
     {
-        _targetAttribut_found = false;
+        _targetElementFound = false;
         
         var element = AXUIElementCreateApplication(pid);
             
         try
         {
-            GetUIElementChildren(element, recursing);
+            GetUIElementChildren(element, maxDepth);
         }
         catch (Exception)
         {
@@ -173,37 +173,37 @@ public static class AXAPI
     }
     
     
-    public static void GetUIElementChildren(IntPtr parentAXUIElementRef, int recursing = 999)
+    public static void GetUIElementChildren(IntPtr parentAXUIElementRef, int maxDepth = 999)
     {
         var pointer = IntPtr.Zero;
         _ = AXUIElementCopyAttributeValues(parentAXUIElementRef, AXAttributes.AXChildren.Handle, 0, 99999, ref pointer);
 
-        var actualCurrentElementRole = GetStringAttribute(parentAXUIElementRef, AXAttributes.AXRole);
+        var role = GetStringAttribute(parentAXUIElementRef, AXAttributes.AXRole);
         
-        if (AcceptedElementTypes.Contains(actualCurrentElementRole))
+        if (AcceptedElementTypes.Contains(role))
         {
-            _targetAttribut_found = true;
+            _targetElementFound = true;
         }
 
         var rawChildren = NSArray.ArrayFromHandle<NSObject>(pointer);
 
         if (rawChildren != null)
         {
-            var index = 0u;
+            var index = 0;
 
             foreach (var child in rawChildren)
             {
-                var actualCurrentUIElement = CFArrayGetValueAtIndex(pointer, (int)index);
+                var childElement = CFArrayGetValueAtIndex(pointer, index);
                 
-                var outValuePtr = IntPtr.Zero;
-                _ = AXUIElementCopyAttributeNames(actualCurrentUIElement, ref outValuePtr);
+                var attributeNamesPtr = IntPtr.Zero;
+                _ = AXUIElementCopyAttributeNames(childElement, ref attributeNamesPtr);
                 
-                var rawChildren2 = NSArray.ArrayFromHandle<NSObject>(outValuePtr);
+                var attributeNames = NSArray.ArrayFromHandle<NSObject>(attributeNamesPtr);
 
-                if (rawChildren.Length > 0 && recursing > 1 && !_targetAttribut_found)
-                    GetUIElementChildren(actualCurrentUIElement, recursing - 1);
+                if (rawChildren.Length > 0 && maxDepth > 1 && !_targetElementFound)
+                    GetUIElementChildren(childElement, maxDepth - 1);
                 
-                Release(outValuePtr);
+                Release(attributeNamesPtr);
 
                 index++;
             }
@@ -218,7 +218,7 @@ public static class AXAPI
         var retVal = IntPtr.Zero;
 
         var attribute = new CFString(attributeName);
-        var result = AXUIElementCopyAttributeValue(axUIElementPtr, attribute.Handle, ref retVal);
+        _ = AXUIElementCopyAttributeValue(axUIElementPtr, attribute.Handle, ref retVal);
 
         return retVal;
     }
@@ -297,7 +297,7 @@ public static class AXAPI
         var range = new CFRange(value.Location, value.Length);
         var rangePtr = AXValueCreate(AXValueTypes.CFRangeType, ref range);
 
-        AXUIElementSetAttributeValue(axUIElementPtr, (IntPtr)(new CFString(attributeName)).Handle, rangePtr);
+        AXUIElementSetAttributeValue(axUIElementPtr, new CFString(attributeName).Handle, rangePtr);
     }
 
     public static void SetStringAttribute(IntPtr axUIElementPtr, string attributeName, string value)
@@ -307,17 +307,15 @@ public static class AXAPI
 
     public static CGRect TryGetCaretPosition(IntPtr axUIElementPtr)
     {
-        var retVal = new CGRect();
-
-        retVal = CGRect.Empty;
+        var retVal = CGRect.Empty;
 
         try
         {
             var rangePtr = IntPtr.Zero;
-            _ = AXUIElementCopyAttributeValue(axUIElementPtr, (IntPtr)(new CFString(AXAttributes.AXSelectedTextRange)).Handle, ref rangePtr);
+            _ = AXUIElementCopyAttributeValue(axUIElementPtr, AXAttributes.AXSelectedTextRange.Handle, ref rangePtr);
 
             var range = new CFRange();
-            var outValuePtr = IntPtr.Zero;
+            var rangeParameterPtr = IntPtr.Zero;
 
             AXValueGetValue(rangePtr, AXValueTypes.CFRangeType, ref range);
             Release(rangePtr);
@@ -325,19 +323,19 @@ public static class AXAPI
             if (range.Length <= 0 && range.Location > 0)
             {
                 var newRange = new CFRange(range.Location - 1, 1);
-                outValuePtr = AXValueCreate(AXValueTypes.CFRangeType, ref newRange);
+                rangeParameterPtr = AXValueCreate(AXValueTypes.CFRangeType, ref newRange);
             }
             else
             {
-                outValuePtr = AXValueCreate(AXValueTypes.CFRangeType, ref range);
+                rangeParameterPtr = AXValueCreate(AXValueTypes.CFRangeType, ref range);
             }
 
             var boundsValuePtr = IntPtr.Zero;
             var result =
                 AXUIElementCopyParameterizedAttributeValue(axUIElementPtr,
-                    (IntPtr)(new CFString("AXBoundsForRange")).Handle,
-                    outValuePtr, ref boundsValuePtr);
-            Release(outValuePtr);
+                    AXAttributes.AXBoundsForRangeParameterized.Handle,
+                    rangeParameterPtr, ref boundsValuePtr);
+            Release(rangeParameterPtr);
 
             if (result.ToInt32() == 0)
             {

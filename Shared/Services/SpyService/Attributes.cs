@@ -3,7 +3,7 @@ using System;
 namespace Jalmebex.PhonoWriter.Shared.Services.SpyService
 {
   /// <summary>
-  /// Process .: Defines a program name to handle.<br/>
+  /// Process: Defines a program name to handle.<br/>
   /// ClassNames: Defines program class names to hook for. This will ensure that for
   /// example Microsoft Office program will be handled only by the corresponding branch, but
   /// other software like google chrome will be handled by the default spy.
