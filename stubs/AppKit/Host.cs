@@ -395,7 +395,7 @@ namespace AppKit
 		/// <summary>
 		/// The next alert is answered with that button (0 = first)
 		/// </summary>
-		public static void AnswerAlert(int button) => AlertAnswers.Enqueue(1000 + button);
+		public static void AnswerAlert(int button) => AlertAnswers.Enqueue((nint)NSAlertButtonReturn.First + button);
 
 		public static void ChooseFile(string path) => OpenPanelFiles.Enqueue(path);
 

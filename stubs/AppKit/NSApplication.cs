@@ -163,7 +163,7 @@ namespace AppKit
 			window.MakeKeyAndOrderFront(this);
 			MainLoop.Run(() => stopped[0]);
 			_modals.Pop();
-			return (nint)(long)NSModalResponse.Stop;
+			return (nint)NSModalResponse.Stop;
 		}
 
 		public void StopModal()

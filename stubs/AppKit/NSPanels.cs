@@ -98,7 +98,7 @@ namespace AppKit
 		public nint RunModal()
 		{
 			Host.Out($"Alert: {MessageText}" + (string.IsNullOrEmpty(InformativeText) ? "" : $" | {InformativeText}") + (_buttons.Count > 0 ? $" [{string.Join("/", _buttons)}]" : ""));
-			return Host.AlertAnswers.TryDequeue(out var answer) ? answer : (nint)(long)NSAlertButtonReturn.First;
+			return Host.AlertAnswers.TryDequeue(out var answer) ? answer : (nint)NSAlertButtonReturn.First;
 		}
 
 		public nint RunSheetModal(NSWindow window) => RunModal();
@@ -129,7 +129,7 @@ namespace AppKit
 				: CanChooseFiles && (AllowedFileTypes == null || AllowedFileTypes.Contains(Path.GetExtension(file).TrimStart('.'))));
 			Urls = chosen ? new[] { NSUrl.FromFilename(file) } : Array.Empty<NSUrl>();
 			Host.Out(chosen ? $"Open panel: {file}" : "Open panel: cancelled");
-			return (nint)(long)(chosen ? NSModalResponse.OK : NSModalResponse.Cancel);
+			return (nint)(chosen ? NSModalResponse.OK : NSModalResponse.Cancel);
 		}
 	}
 }

@@ -83,7 +83,7 @@ namespace AppKit
 		public bool AllowsEmptySelection { get; set; } = true;
 
 		/// <summary>
-		/// The cell of the selected row in the first column
+		/// The row last scrolled to visible (ScrollRowToVisible)
 		/// </summary>
 		internal nint TopRow { get; private set; }
 

@@ -284,11 +284,9 @@ namespace AppKit
 			}
 		}
 
-		public bool IsAnimating { get; private set; }
+		public void StartAnimation(NSObject sender) { }
 
-		public void StartAnimation(NSObject sender) => IsAnimating = true;
-
-		public void StopAnimation(NSObject sender) => IsAnimating = false;
+		public void StopAnimation(NSObject sender) { }
 	}
 
 	public partial class NSScrollView : NSView { }
