@@ -129,10 +129,10 @@ namespace Jalmebex.PhonoWriter.SpeechEngines.Mac
                         foreach (string voiceId in NSSpeechSynthesizer.AvailableVoices)
                         {
                             string name = NSSpeechSynthesizer.AttributesForVoice(voiceId)["VoiceName"].ToString();
-                            string lang2 = NSSpeechSynthesizer.AttributesForVoice(voiceId)["VoiceLanguage"].ToString().Substring(0, 2);
+                            string voiceLanguage = NSSpeechSynthesizer.AttributesForVoice(voiceId)["VoiceLanguage"].ToString().Substring(0, 2);
 
-                            string availableVoice = string.Format("{0} ({1})", name, lang2.Length > 1 ? lang2 : "");
-                            if (lang2 == lang && availableVoice.ToLower().Contains(idealVoice.ToLower()))
+                            string availableVoice = string.Format("{0} ({1})", name, voiceLanguage.Length > 1 ? voiceLanguage : "");
+                            if (voiceLanguage == lang && availableVoice.ToLower().Contains(idealVoice.ToLower()))
                             {
                                 _recogSynthesizer.Voice = voiceId;
                                 _lastUsedVoice = lang;
@@ -148,8 +148,7 @@ namespace Jalmebex.PhonoWriter.SpeechEngines.Mac
                     });
             }
 
-            char[] array = text.Where(c => char.IsLetterOrDigit(c) || char.IsWhiteSpace(c) || c == '-').ToArray();
-            text = new string(array);
+            text = new string(text.Where(c => char.IsLetterOrDigit(c) || char.IsWhiteSpace(c) || c == '-').ToArray());
 
             string filename = text.GetHashCode().ToString();
             NSUrl url = new NSUrl(Path.Combine(Path.GetTempPath(), filename + ".aiff"), false);

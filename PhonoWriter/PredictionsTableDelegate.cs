@@ -53,8 +53,8 @@ namespace Jalmebex.PhonoWriter.Mac
 
         public override void SelectionDidChange(NSNotification notification)
         {
-            NSTableView selection = notification.Object as NSTableView;
-            index = (int)selection.SelectedRow;
+            NSTableView tableView = notification.Object as NSTableView;
+            index = (int)tableView.SelectedRow;
 
             if (index < 0) { return; }
 

@@ -16,22 +16,20 @@ namespace Jalmebex.PhonoWriter.Mac
 		{
 			get
 			{
-				var del = (AppDelegate)NSApplication.SharedApplication.Delegate;
-
-				return del.App;
+				return ((AppDelegate)NSApplication.SharedApplication.Delegate).App;
 			}
 		}
 
-		bool _definition;
+		bool _showDefinition;
 		public bool ShowDefinition
 		{
 			get
 			{
-				return _definition;
+				return _showDefinition;
 			}
 			set
 			{
-				_definition = value;
+				_showDefinition = value;
 				DefinitionTextView.Hidden = true;
 				DefinitionScrollView.Hidden = true;
 				UpdateDefinition(_selectedWord);
@@ -52,16 +50,16 @@ namespace Jalmebex.PhonoWriter.Mac
 
 		public bool HasSelection => PredictionsTableView.SelectedRowCount > 0;
 
-		bool _picture;
+		bool _showPicture;
 		public bool ShowPicture
 		{
 			get
 			{
-				return _picture;
+				return _showPicture;
 			}
 			set
 			{
-				_picture = value;
+				_showPicture = value;
 				PictoImageView.Hidden = !value;
 				UpdatePicture(_selectedWord);
 			}
@@ -192,12 +190,12 @@ namespace Jalmebex.PhonoWriter.Mac
 
 			if (ShowDefinition && word != null)
 			{
-				var def = word.GetDefinition();
-				var definition = def != null && !string.IsNullOrWhiteSpace(def.Text);
+				var definition = word.GetDefinition();
+				var hasDefinition = definition != null && !string.IsNullOrWhiteSpace(definition.Text);
 
-				DefinitionTextView.Value = definition ? def.Text : string.Empty;
-				DefinitionTextView.Hidden = !definition;
-				DefinitionScrollView.Hidden = !definition;
+				DefinitionTextView.Value = hasDefinition ? definition.Text : string.Empty;
+				DefinitionTextView.Hidden = !hasDefinition;
+				DefinitionScrollView.Hidden = !hasDefinition;
 			}
 		}
 
@@ -227,8 +225,7 @@ namespace Jalmebex.PhonoWriter.Mac
 			if (PredictionsTableView.SelectedRow == -1)
 				return;
 
-			var prediction = PredictionsTableView.SelectedPrediction;
-			PredictionSelected?.Invoke(this, prediction);
+			PredictionSelected?.Invoke(this, PredictionsTableView.SelectedPrediction);
 		}
 
 		Word _selectedWord = null;

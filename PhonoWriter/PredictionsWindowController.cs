@@ -16,9 +16,7 @@ namespace Jalmebex.PhonoWriter.Mac
 		{
 			get
 			{
-				var del = (AppDelegate)NSApplication.SharedApplication.Delegate;
-
-				return del.App;
+				return ((AppDelegate)NSApplication.SharedApplication.Delegate).App;
 			}
 		}
 

@@ -10,7 +10,7 @@ namespace Jalmebex.PhonoWriter.Mac
 
         public ProvidersTableDataSource DataSource;
 
-        public EventHandler<string> PredictionSelected;
+        public EventHandler<string> ProviderSelected;
 
         public ProvidersTableDelegate(
             ProvidersTableDataSource datasource
@@ -38,13 +38,11 @@ namespace Jalmebex.PhonoWriter.Mac
 
         public override void SelectionDidChange(NSNotification notification)
         {
-            var TableView = notification.Object as NSTableView;
-            var index = (int)TableView.SelectedRow;
+            var tableView = notification.Object as NSTableView;
+            var index = (int)tableView.SelectedRow;
             if (index >= 0 && index < DataSource.Providers.Count)
             {
-                var selected = DataSource.Providers[index];
-
-                PredictionSelected?.Invoke(this, selected);
+                ProviderSelected?.Invoke(this, DataSource.Providers[index]);
             }
         }
     }

@@ -44,11 +44,11 @@ namespace Jalmebex.PhonoWriter.Mac
 
 					if (image.IsUpdated)
 					{
-						imagePath = Path.Combine(App.Current.Constants.IMAGES_CUSTOM_PATH, image.FileName.ToString());
+						imagePath = Path.Combine(App.Current.Constants.IMAGES_CUSTOM_PATH, image.FileName);
 					}
 					else
 					{
-						imagePath = Path.Combine(App.Current.Constants.IMAGES_PATH, image.FileName.ToString());
+						imagePath = Path.Combine(App.Current.Constants.IMAGES_PATH, image.FileName);
 					}
 
 					if (File.Exists(imagePath))

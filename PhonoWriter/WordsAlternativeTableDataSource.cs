@@ -8,12 +8,12 @@ namespace Jalmebex.PhonoWriter.Mac
 {
     public class WordsAlternativeTableDataSource : NSObject, INSTableViewDataSource
     {
-		public List<Alternative> Alternative = new List<Alternative>();
+		public List<Alternative> Alternatives = new List<Alternative>();
 
 		[Export("numberOfRowsInTableView:")]
 		public nint GetRowCount(NSTableView tableView)
 		{
-			return Alternative.Count;
+			return Alternatives.Count;
 		}
 	}
 }

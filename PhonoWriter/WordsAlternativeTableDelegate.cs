@@ -17,7 +17,7 @@ namespace Jalmebex.PhonoWriter.Mac
         public event EventHandler WrongFormat;
 
         /// <summary>
-        /// Triggered when alternative is change, mostly on enter trigger
+        /// Triggered when an alternative is changed, mostly on Enter
         /// </summary>
         public event EventHandler<Alternative> AlternativeUpdated;
 
@@ -46,19 +46,19 @@ namespace Jalmebex.PhonoWriter.Mac
 				view.Editable = tableColumn.Editable;
 				view.EditingEnded += (sender, e) => {
 
-					var id = (int)view.Tag;
-					if(id < datasource.Alternative.Count) {
+					var index = (int)view.Tag;
+					if(index < datasource.Alternatives.Count) {
                         switch (view.Identifier)
                         {
                                 case _alternative_column_identifier:
 
-                                    datasource.Alternative[(int)view.Tag].Text = view.StringValue;
+                                    datasource.Alternatives[(int)view.Tag].Text = view.StringValue;
 
                                     break;
                             
                         }
                         
-                        AlternativeUpdated?.Invoke(this, datasource.Alternative[(int)view.Tag]);
+                        AlternativeUpdated?.Invoke(this, datasource.Alternatives[(int)view.Tag]);
 					}
 				};
 			}
@@ -70,7 +70,7 @@ namespace Jalmebex.PhonoWriter.Mac
 				
 				case _alternative_column_identifier:
 
-					view.StringValue = datasource.Alternative[(int)row].Text;
+					view.StringValue = datasource.Alternatives[(int)row].Text;
 
 					break;
 

@@ -27,7 +27,7 @@ namespace Jalmebex.PhonoWriter.Mac {
 			{
 				if (SelectedRow > -1)
 				{
-					return _dataSource.Alternative[(int)SelectedRow];
+					return _dataSource.Alternatives[(int)SelectedRow];
 				}
 
 				return null;
@@ -36,9 +36,9 @@ namespace Jalmebex.PhonoWriter.Mac {
 
 		public List<Alternative> WordsAlternative
 		{
-			get { return _dataSource.Alternative; }
+			get { return _dataSource.Alternatives; }
 			set { 
-				_dataSource.Alternative = value;
+				_dataSource.Alternatives = value;
 				ReloadData();
 			}
 		}

@@ -12,7 +12,7 @@ namespace Jalmebex.PhonoWriter.Mac
         public event EventHandler SelectionChanging;
 
 		/// <summary>
-		/// Triggered when word is change, mostly on enter trigger
+		/// Triggered when a word is changed, mostly on Enter
 		/// </summary>
 		public event EventHandler<Word> WordUpdated;
 

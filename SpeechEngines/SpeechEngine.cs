@@ -23,7 +23,7 @@ namespace Jalmebex.PhonoWriter.SpeechEngines
         /// <summary>
         /// true when an audio played; false otherwise.
         /// By default after the audio finished playing this property is set to false.
-        /// Replay can be prevent by having for example earch an audio point in this SpeechEngine to have it own IsPlaying property, then you need to override the property here and mimic it, by returning it value. 
+        /// Replay can be prevented, for example by giving each audio player in this SpeechEngine its own IsPlaying property: then override this property and return that value.
         /// </summary>
         virtual public bool IsPlaying { get; protected set; } = false;
 
@@ -33,12 +33,12 @@ namespace Jalmebex.PhonoWriter.SpeechEngines
         public List<string> AvailableCultures { get; protected set; } = new List<string>();
 
         /// <summary>
-        /// Languages that can be handle
+        /// Languages that can be handled
         /// </summary>
         public List<string> AvailableLanguages { get; protected set; } = new List<string>();
 
         /// <summary>
-        /// Voices(s) and/or Accent(s) available for the Culture
+        /// Voice(s) and/or Accent(s) available for the Culture
         /// </summary>
         public List<string> AvailableVoices { get; protected set; } = new List<string>();
 
@@ -47,7 +47,7 @@ namespace Jalmebex.PhonoWriter.SpeechEngines
         /// </summary>
         /// <param name="text"></param>
         /// <returns>
-        /// Best guess of what others words are base on a distance algorythme
+        /// Best guess of what other words are, based on a distance algorithm
         /// </returns>
         abstract public List<Result> Recognize(string text, string lang, string voice, System.Threading.Tasks.ParallelOptions parallelOptions);
 
