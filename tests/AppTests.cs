@@ -107,7 +107,7 @@ namespace Jalmebex.PhonoWriter.Tests
         private PWTextView Editor => App.MainViewController.Editor;
 
         [Fact]
-        public void J1_StartCreatesTheUserFilesAndShowsTheWindows()
+        public void StartCreatesTheUserFilesAndShowsTheWindows()
         {
             var constants = App.Constants;
             Assert.True(Directory.Exists(constants.IMAGES_CUSTOM_PATH));
@@ -123,7 +123,7 @@ namespace Jalmebex.PhonoWriter.Tests
         }
 
         [Fact]
-        public void J3_J5_EditorPredictsAndAppliesTheChosenWord()
+        public void EditorPredictsAndAppliesTheChosenWord()
         {
             Host.Run(() =>
             {
@@ -153,7 +153,7 @@ namespace Jalmebex.PhonoWriter.Tests
         }
 
         [Fact]
-        public void J8_ToolbarSwitchesPanelsStatesAndIcons()
+        public void ToolbarSwitchesPanelsStatesAndIcons()
         {
             var configuration = App.Configuration;
             var toggles = new (string Item, string On, string Off, Func<bool> State)[]
@@ -199,7 +199,7 @@ namespace Jalmebex.PhonoWriter.Tests
         }
 
         [Fact]
-        public void J16_AboutShowsTheBundleVersion()
+        public void AboutShowsTheBundleVersion()
         {
             var screen = Screen(() => Host.Type("{activate:PhonoWriter}{menu:showAboutWindow:}"));
             Assert.Contains("Window shown: AboutWindow (PhonoWriter | Version 2.3.0)", screen);
@@ -223,7 +223,7 @@ namespace Jalmebex.PhonoWriter.Tests
         }
 
         [Fact]
-        public void J1_J19_SecondInstanceAlertsAlreadyRunning_EndOfInputHidesTheWindowsAndSavesTheConfiguration()
+        public void SecondInstanceAlertsAlreadyRunning_EndOfInputHidesTheWindowsAndSavesTheConfiguration()
         {
             var home = AppFixture.NewHome();
             using var program = Launch(home);

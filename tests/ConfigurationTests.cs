@@ -42,7 +42,7 @@ namespace Jalmebex.PhonoWriter.Tests
         }
 
         [Fact]
-        public void J10_ClosingTheWindowSavesAndAppliesTheSettings()
+        public void ClosingTheWindowSavesAndAppliesTheSettings()
         {
             var configuration = App.Configuration;
             var (number, length, font) = (configuration.ClassicPredictionsNumber, configuration.ClassicPredictionsMinCharNumber, App.PredictionsViewController.PredictionsFont);
@@ -71,7 +71,7 @@ namespace Jalmebex.PhonoWriter.Tests
         }
 
         [Fact]
-        public void J11_RemoteProviderPredictsUntilRemovedAndIsAddedBackAtStart()
+        public void RemoteProviderPredictsUntilRemovedAndIsAddedBackAtStart()
         {
             var (providers, port) = (App.PredictionsProvidersManager, FreePort());
             var (url, local) = ("127.0.0.1:" + port, providers.Providers["localhost"]);
@@ -112,7 +112,7 @@ namespace Jalmebex.PhonoWriter.Tests
         }
 
         [Fact]
-        public void J12_TheServerAnswersARequestLineWithAPredictionsLine()
+        public void TheServerAnswersARequestLineWithAPredictionsLine()
         {
             using var client = new TcpClient("127.0.0.1", App.Constants.SERVER_PORT) { ReceiveTimeout = 20000 };
             new StreamWriter(client.GetStream()) { AutoFlush = true }.WriteLine("{\"Text\":\"bonj\",\"Language\":1,\"ClassicPredictionsNumber\":3}");

@@ -16,7 +16,7 @@ namespace Jalmebex.PhonoWriter.Tests
         }
 
         [Fact]
-        public void J7_AuditionSpeaksTheSelectionReadingTheTypedWordAndAKeyStopsIt()
+        public void AuditionSpeaksTheSelectionReadingTheTypedWordAndAKeyStopsIt()
         {
             var configuration = App.Configuration;
             var (speed, engine) = (configuration.VoiceSpeed, App.SpeechEnginesManager.CurrentEngine);

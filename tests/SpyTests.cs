@@ -34,7 +34,7 @@ namespace Jalmebex.PhonoWriter.Tests
         }
 
         [Fact]
-        public void J2_TypingInTheOtherApplicationListsPredictions()
+        public void TypingInTheOtherApplicationListsPredictions()
         {
             Host.Type("dis bonj");
             Assert.Contains("bonjour", Predictions);
@@ -48,7 +48,7 @@ namespace Jalmebex.PhonoWriter.Tests
         }
 
         [Fact]
-        public void J4_WordAndSpaceRequestTheNextWordFromTheRelationshipPredictor()
+        public void WordAndSpaceRequestTheNextWordFromTheRelationshipPredictor()
         {
             var probe = new Probe();
             App.PredictionsProvidersManager.AddProvider("probe", probe);
@@ -68,7 +68,7 @@ namespace Jalmebex.PhonoWriter.Tests
         }
 
         [Fact]
-        public void J5_J6_KeysChooseMoveAndClearWhileBlockedKeysStayOutOfTheOtherApplication()
+        public void KeysChooseMoveAndClearWhileBlockedKeysStayOutOfTheOtherApplication()
         {
             Host.Type("dis bonj");
             Host.Type("{F1}");
@@ -104,7 +104,7 @@ namespace Jalmebex.PhonoWriter.Tests
         }
 
         [Fact]
-        public void J9_FollowCaretMovesThePredictionsWindowBesideTheCaretOnScreen()
+        public void FollowCaretMovesThePredictionsWindowBesideTheCaretOnScreen()
         {
             var (window, screens) = (App.PredictionsWindowController.Window, NSScreen.Screens);
             App.Configuration.FollowCaret = true;

@@ -45,7 +45,7 @@ namespace Jalmebex.PhonoWriter.Tests
         }
 
         [Fact]
-        public void J17_MenuUpdateDownloadsANewerVersion_ElseAlertsNoUpdate()
+        public void MenuUpdateDownloadsANewerVersion_ElseAlertsNoUpdate()
         {
             var folder = AppFixture.NewHome();
             var server = Server(folder, "2.4.0");
@@ -96,7 +96,7 @@ namespace Jalmebex.PhonoWriter.Tests
         }
 
         [Fact]
-        public void J18_StartMigratesAVersion20UserDatabaseStepByStep()
+        public void StartMigratesAVersion20UserDatabaseStepByStep()
         {
             var home = AppFixture.NewHome();
             var folder = Path.Combine(home, ".local/share/PhonoWriter");

@@ -39,7 +39,7 @@ namespace Jalmebex.PhonoWriter.Tests
         }
 
         [Fact]
-        public void J13_WordsAreSearchedAddedEditedAndRemoved()
+        public void WordsAreSearchedAddedEditedAndRemoved()
         {
             Search("zorglub");
             Host.Click("AddEditButton");
@@ -75,7 +75,7 @@ namespace Jalmebex.PhonoWriter.Tests
         }
 
         [Fact]
-        public void J14_APictureFoundForTheWordBecomesItsPicture()
+        public void APictureFoundForTheWordBecomesItsPicture()
         {
             var folder = AppFixture.NewHome();
             File.WriteAllText(Path.Combine(folder, "nous.png"), "nous");
@@ -104,7 +104,7 @@ namespace Jalmebex.PhonoWriter.Tests
         }
 
         [Fact]
-        public void J15_TextLearningCreatesTheWordsAndLearnsThePairs()
+        public void TextLearningCreatesTheWordsAndLearnsThePairs()
         {
             Assert.DoesNotContain(French.Words, w => w.Text == "content");
             Host.Type("{activate:PhonoWriter}{menu:showTextLearner:}");
