@@ -112,7 +112,7 @@ public class ServerService
                         {
                             _meanPredictionTime = (_meanPredictionTime * (_predictionNumber - 1) + sw.ElapsedMilliseconds) / _predictionNumber;
                             _predictionNumber++;
-                            Console.WriteLine($"Prediction time : {sw.ElapsedMilliseconds}ms (_meanPredictionTime : {_meanPredictionTime}ms)");
+                            Console.WriteLine($"Prediction time : {sw.ElapsedMilliseconds}ms (mean : {_meanPredictionTime}ms)");
                         }
                         _log.Info("{0} predictions found for client #{1} (asked for '{2}')", response.Predictions.Count, id, request.Text);
                         var answerJson = _responseSerializer.Serialize(response);

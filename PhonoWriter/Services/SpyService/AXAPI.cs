@@ -197,8 +197,6 @@ public static class AXAPI
                 
                 var attributeNamesPtr = IntPtr.Zero;
                 _ = AXUIElementCopyAttributeNames(childElement, ref attributeNamesPtr);
-                
-                var attributeNames = NSArray.ArrayFromHandle<NSObject>(attributeNamesPtr);
 
                 if (rawChildren.Length > 0 && maxDepth > 1 && !_targetElementFound)
                     GetUIElementChildren(childElement, maxDepth - 1);
